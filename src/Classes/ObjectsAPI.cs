@@ -174,7 +174,7 @@ namespace ObleDex.Classes
                     Array arrayData = Array.CreateInstance(type, parameter.MappedComplexType.Count);
 
                     IntPtr pArray = Marshal.AllocHGlobal(Marshal.SizeOf(type) * arrayData.Length);
-                    IntPtr structPointer = new IntPtr(pArray.ToInt32());
+                    IntPtr structPointer = new IntPtr(pArray.ToInt64());
 
                     int i = 0;
 
@@ -194,7 +194,7 @@ namespace ObleDex.Classes
                         }
 
                         Marshal.StructureToPtr(obj, structPointer, false);
-                        structPointer = new IntPtr(structPointer.ToInt32() + Marshal.SizeOf(type));
+                        structPointer = new IntPtr(structPointer.ToInt64() + Marshal.SizeOf(type));
 
                         i++;
                     }
@@ -459,13 +459,13 @@ namespace ObleDex.Classes
             int dataLength = Marshal.SizeOf(typeof(byte)) * pixelsCount;
             pPixels = Marshal.AllocHGlobal(dataLength);
 
-            IntPtr pixelsPointer = new IntPtr(pPixels.ToInt32());
+            IntPtr pixelsPointer = new IntPtr(pPixels.ToInt64());
             
             for (int i = 0; i < pixelsCount; i++)
 			{
                 Marshal.WriteByte(pixelsPointer, pixels[i]);
 
-                pixelsPointer = new IntPtr(pixelsPointer.ToInt32() + Marshal.SizeOf(typeof(byte)));
+                pixelsPointer = new IntPtr(pixelsPointer.ToInt64() + Marshal.SizeOf(typeof(byte)));
 			}
 
             type.GetField("Pixels").SetValue(bitmapInstance, pPixels);
@@ -493,7 +493,7 @@ namespace ObleDex.Classes
 
             for (int i = 0; i < numberOfPixels; i++)
             {
-                byte colorIndex = (byte)Marshal.PtrToStructure(new IntPtr(pPixels.ToInt32() + i * Marshal.SizeOf(typeof(byte))), typeof(byte));
+                byte colorIndex = (byte)Marshal.PtrToStructure(new IntPtr(pPixels.ToInt64() + i * Marshal.SizeOf(typeof(byte))), typeof(byte));
                 // 216, one past the last palette index, is drawn as index 0. Any other index above
                 // 215 makes the dictionary lookup throw KeyNotFoundException.
                 if (colorIndex == 216)

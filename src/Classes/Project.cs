@@ -20,13 +20,17 @@ namespace ObleDex.Classes
             {
                 return _path;
             }
-            // Setting Path rebuilds ExpressionResolver from DCPPath and replaces GlobalVariables.
+            // Setting Path rebuilds ExpressionResolver from DCPPath and replaces GlobalVariables;
+            // without a DCP file there is no resolver and the variable list stays as it is.
             // DCPPath reads Name, so Name must be set first; a null Path makes FileInfo throw.
             set
             {
                 _path = value;
-                ExpressionResolver = STExpressionResolver.Create(DCPPath);
-                GlobalVariables = ExpressionResolver.GetVariables();
+                if (File.Exists(DCPPath))
+                {
+                    ExpressionResolver = STExpressionResolver.Create(DCPPath);
+                    GlobalVariables = ExpressionResolver.GetVariables();
+                }
             }
         
         }

@@ -55,9 +55,9 @@ namespace ObleDex.Classes
         public int LoBound { get; set; }
         public int UpBound { get; set; }
         /// <summary>
-        /// This is the bound difference, so 0..9 gives 9.
+        /// Number of elements in the dimension, so 0..9 gives 10.
         /// </summary>
-        public int Size { get { return UpBound - LoBound; } }
+        public int Size { get { return UpBound - LoBound + 1; } }
     }
     public class VariableStruct : Variable
     {

@@ -669,7 +669,9 @@ namespace ObleDex.Controls
                     else // Complex Type is not Array
                     {
                         // Non-array complex types edit only the first entry of
-                        // `MappedComplexType`, so that list must hold at least one element.
+                        // `MappedComplexType`, created empty on the first edit.
+                        if (elementParameter.MappedComplexType.Count == 0)
+                            elementParameter.MappedComplexType.Add(ComplexType.CreateNewRow(elementParameter.ComplexType));
                         var form = new FormElementPropertiesComplexType(elementParameter.ComplexType, elementParameter.MappedComplexType[0], _project);
                         form.ShowDialog(this);
                     }

@@ -224,7 +224,7 @@ namespace ObleDex.Forms
 
             _bitmap = new Bitmap(this.Display.Size.Width, this.Display.Size.Height);
             _graphics = Graphics.FromImage(_bitmap);
-            _graphics.FillRectangle(Brushes.Black, 0, 0, this.Display.Size.Width, this.Display.Size.Height);
+            _graphics.FillRectangle(new SolidBrush(Color.FromName(Settings.Default.DefaultBackgroundColor)), 0, 0, this.Display.Size.Width, this.Display.Size.Height);
 
             // The call order sets the stacking: grid and lines go under the elements, and the
             // chosen-element outline and selection rectangle go on top.

@@ -42,6 +42,7 @@ namespace ObleDex.Forms
             this.mnuProjectExport = new System.Windows.Forms.ToolStripMenuItem();
             this.mnuEdit = new System.Windows.Forms.ToolStripMenuItem();
             this.mnuEditCopy = new System.Windows.Forms.ToolStripMenuItem();
+            this.mnuEditCut = new System.Windows.Forms.ToolStripMenuItem();
             this.mnuEditPaste = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripSeparator4 = new System.Windows.Forms.ToolStripSeparator();
             this.mnuEditUndo = new System.Windows.Forms.ToolStripMenuItem();
@@ -186,6 +187,7 @@ namespace ObleDex.Forms
             // 
             this.mnuEdit.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.mnuEditCopy,
+            this.mnuEditCut,
             this.mnuEditPaste,
             this.toolStripSeparator4,
             this.mnuEditUndo,
@@ -200,6 +202,12 @@ namespace ObleDex.Forms
             this.mnuEditCopy.Name = "mnuEditCopy";
             resources.ApplyResources(this.mnuEditCopy, "mnuEditCopy");
             this.mnuEditCopy.Click += new System.EventHandler(this.MnuEditCopy_Click);
+            // 
+            // mnuEditCut
+            // 
+            this.mnuEditCut.Name = "mnuEditCut";
+            resources.ApplyResources(this.mnuEditCut, "mnuEditCut");
+            this.mnuEditCut.Click += new System.EventHandler(this.MnuEditCut_Click);
             // 
             // mnuEditPaste
             // 
@@ -670,6 +678,7 @@ namespace ObleDex.Forms
         private System.Windows.Forms.ToolStripProgressBar ssPrgLoading;
         private System.Windows.Forms.ToolStripStatusLabel ssLblInformation;
         private System.Windows.Forms.ToolStripMenuItem mnuEditCopy;
+        private System.Windows.Forms.ToolStripMenuItem mnuEditCut;
         private System.Windows.Forms.ToolStripMenuItem mnuEditPaste;
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator4;
         private System.Windows.Forms.ToolStripMenuItem mnuProjectImport;

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using ObleDex.Classes;
 using ObleDex.Classes.Converters;
 using ObleDex.Instructions;
+using ObleDex.Properties;
 using ObleDex.Resources;
 
 namespace ObleDex.Forms
@@ -424,6 +425,7 @@ namespace ObleDex.Forms
             }
 
 
+            this.timBackup.Interval = Settings.Default.AutomaticBackupDelay * 1000;
             this.timBackup.Start();
 
         }
@@ -823,6 +825,7 @@ namespace ObleDex.Forms
         {
             FormSettings frm = new FormSettings();
             frm.ShowDialog(this);
+            this.timBackup.Interval = Settings.Default.AutomaticBackupDelay * 1000;
 
             // Refresh /redraw active displays.
             FormDisplay form = this.GetActiveDisplayForm();
@@ -1293,7 +1296,7 @@ namespace ObleDex.Forms
         #endregion
 
         /// <summary>
-        /// Runs every 30000 ms (30 s). It writes the whole project next to the data file with
+        /// Runs every AutomaticBackupDelay seconds (30 by default). It writes the whole project next to the data file with
         /// ".backup" appended. The designer enables the timer, so the null check covers ticks that
         /// occur before the project has loaded.
         /// </summary>

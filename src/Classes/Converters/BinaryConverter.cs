@@ -8,15 +8,9 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
-using AltLanguages;
 using CPDev.STComp05;
-using CPDev.STComp05.PCode;
-using CPDev.STComp05.PCode.OpcodeDescr;
-using CPDev.STComp05.PCode.ValueDescr;
-using CPDev.STComp05.STDebugModel;
-using ObleDex.Builder;
-using ObleDex.Classes.Collectors;
 using ObleDex.Forms;
+using ObleDex.Managed;
 
 namespace ObleDex.Classes.Converters
 {

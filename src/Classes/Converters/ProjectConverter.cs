@@ -195,37 +195,10 @@ namespace ObleDex.Classes.Converters
             string xpath = "Libraries/Library";
             foreach (XmlNode libraryNode in projectNode.SelectNodes(xpath))
             {
-                Library library = new Library();
-                library.Path = libraryNode.Attributes["Path"].Value;
+                Library library = LoadLibrary(libraryNode.Attributes["Path"].Value);
 
-                // A missing library file aborts the whole load rather than skipping the library,
-                // since its elements would be unresolvable.
-                if (File.Exists(library.Path))
-                {
-                    XmlDocument doc = new XmlDocument();
-                    // No resolver, so external DTDs and entities referenced by the library file
-                    // are not fetched.
-                    doc.XmlResolver = null;
-                    doc.Load(library.Path);
-
-                    library.Name = doc.DocumentElement.Attributes["Name"].Value;
-                    library.Wrapper = doc.DocumentElement.Attributes["Wrapper"].Value;
-                    // The identifier is parsed as hexadecimal, e.g. "1A00" gives 6656.
-                    library.Identifier = Convert.ToUInt16(doc.DocumentElement.Attributes["Identifier"].Value, 16);
-
-                    // Read elements
-                    foreach (XmlNode elementNode in doc.SelectNodes("//Object"))
-                    {
-                        library.Elements.Add(ElementConverter.FromXml(elementNode, library));
-                    }
-
-                    project.Libraries.Add(library);
-                    availableElements.AddRange(library.Elements);
-                }
-                else
-                {
-                    throw new Exception(string.Format("Cannot load library '{0}'", library.Path));
-                }
+                project.Libraries.Add(library);
+                availableElements.AddRange(library.Elements);
             }
 
             // Load displays
@@ -244,6 +217,43 @@ namespace ObleDex.Classes.Converters
             return project;
         } // FromXml
 
+
+        /// <summary>
+        /// Loads a library file with its elements.
+        /// </summary>
+        public static Library LoadLibrary(string path)
+        {
+            Library library = new Library();
+            library.Path = path;
+
+            // A missing library file aborts the whole load rather than skipping the library,
+            // since its elements would be unresolvable.
+            if (File.Exists(library.Path))
+            {
+                XmlDocument doc = new XmlDocument();
+                // No resolver, so external DTDs and entities referenced by the library file
+                // are not fetched.
+                doc.XmlResolver = null;
+                doc.Load(library.Path);
+
+                library.Name = doc.DocumentElement.Attributes["Name"].Value;
+                library.Wrapper = doc.DocumentElement.Attributes["Wrapper"].Value;
+                // The identifier is parsed as hexadecimal, e.g. "1A00" gives 6656.
+                library.Identifier = Convert.ToUInt16(doc.DocumentElement.Attributes["Identifier"].Value, 16);
+
+                // Read elements
+                foreach (XmlNode elementNode in doc.SelectNodes("//Object"))
+                {
+                    library.Elements.Add(ElementConverter.FromXml(elementNode, library));
+                }
+
+                return library;
+            }
+            else
+            {
+                throw new Exception(string.Format("Cannot load library '{0}'", library.Path));
+            }
+        }
 
         /// <summary>
         /// Returns an empty string, never null, when the attribute is absent.
