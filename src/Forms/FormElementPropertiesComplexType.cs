@@ -24,13 +24,13 @@ namespace ObleDex.Forms
 
             _propertiesTable = new PropertiesTable(project, fields)
             {
-                Dock = DockStyle.Fill
+                AutoSize = true,
+                Dock = DockStyle.Top
             };
             Controls.Add(_propertiesTable);
-            _propertiesTable.BringToFront();
 
             Text = complexType.Name;
-            ClientSize = new Size(620, fields.Count * 31 + 50);
+            ClientSize = new Size(620, _propertiesTable.PreferredSize.Height + btnClose.Height);
         }
 
         private void FormElementPropertiesComplexType_FormClosing(object sender, FormClosingEventArgs e)
