@@ -10,7 +10,7 @@ runner="$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 
 cd tests/ObleDex.Tests/bin/Debug/net48
 set +e
-xvfb-run -a mono "$runner" ObleDex.Tests.dll -noshadow -xml results.xml | tee results.txt
+timeout 1200 xvfb-run -a mono "$runner" ObleDex.Tests.dll -noshadow -xml results.xml | tee results.txt
 status=${PIPESTATUS[0]}
 set -e
 # The summary line as "N passed, N failed".

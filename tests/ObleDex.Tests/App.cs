@@ -21,9 +21,7 @@ namespace ObleDex.Tests
         {
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                 form.Dispose();
-            var mutex = (System.Threading.Mutex)typeof(FormMain).GetField("mut", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            if (mutex != null)
-                mutex.Dispose();
+            App.ReleaseProject();
             Application.DoEvents();
         }
     }
@@ -75,8 +73,31 @@ namespace ObleDex.Tests
         {
             string projectFile = Program.__projectFilePath;
             form.Dispose();
-            ((System.Threading.Mutex)typeof(FormMain).GetField("mut", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Dispose();
+            ReleaseProject();
             return Open(projectFile);
+        }
+
+        /// <summary>
+        /// Lets go of the mutex by which FormMain marks its project file as open, as the end of
+        /// the process would.
+        /// </summary>
+        public static void ReleaseProject()
+        {
+            FieldInfo field = typeof(FormMain).GetField("mut", BindingFlags.Static | BindingFlags.NonPublic);
+            var mutex = (System.Threading.Mutex)field.GetValue(null);
+            if (mutex != null)
+            {
+                try
+                {
+                    mutex.ReleaseMutex();
+                }
+                catch (ApplicationException)
+                {
+                    // Held by the thread of another test, which has ended.
+                }
+                mutex.Dispose();
+                field.SetValue(null, null);
+            }
         }
 
         /// <summary>
