@@ -190,8 +190,10 @@ namespace ObleDex.Controls
             {
                 ToolTip tipDescription = new ToolTip { IsBalloon = true };
                 tipDescription.SetToolTip(lbl, tooltipText);
-                // Besides the hover tip, the description is also shown once, for 15 seconds.
-                tipDescription.Show(tooltipText, this, 15000);
+                // Besides the hover tip, the description is also shown once, for 15 seconds, when
+                // the table already has a window to show it on (Mono throws without one).
+                if (IsHandleCreated)
+                    tipDescription.Show(tooltipText, this, 15000);
             }
 
             if (smaller)

@@ -232,6 +232,17 @@ namespace ObleDex.Tests
             }
         }
 
+        /// <summary>
+        /// Whether the bytes hold the part anywhere.
+        /// </summary>
+        public static bool Contains(byte[] data, params byte[] part)
+        {
+            for (int i = 0; i + part.Length <= data.Length; i++)
+                if (part.SequenceEqual(data.Skip(i).Take(part.Length)))
+                    return true;
+            return false;
+        }
+
         public static List<string> Notifications(FormMain form)
         {
             return Get<ListView>(form, "lsvNotifications").Items.Cast<ListViewItem>().Select(i => i.Text).ToList();

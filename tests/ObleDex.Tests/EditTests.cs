@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ObleDex.Classes;
+using ObleDex.Forms;
+using Xunit;
+
+namespace ObleDex.Tests
+{
+    public class EditTests : WindowTests
+    {
+        [Fact]
+        public void CutPastesAtTheLastClickAndUndoRedoFollow()
+        {
+            FormMain form = App.OpenSample("Edit");
+            FormDisplay editor = App.OpenDisplay(form, 0, 1);
+            Assert.Same(editor, form.GetActiveDisplayForm());
+
+            Element title = editor.Display.Elements[0];
+            title.IsSelected = true;
+            App.Call(form, "MnuEditCut_Click", null, EventArgs.Empty);
+            Assert.Equal(new[] { "Process Value" }, editor.Display.Elements.Select(e => e.Name));
+
+            App.Call(editor, "PnlDrawing_MouseClick", null, new MouseEventArgs(MouseButtons.Left, 1, 102, 151, 0));
+            App.Call(form, "MnuEditPaste_Click", null, EventArgs.Empty);
+            App.Call(form, "MnuEditPaste_Click", null, EventArgs.Empty);
+
+            Assert.Equal(3, editor.Display.Elements.Count);
+            Assert.Same(title, editor.Display.Elements[1]);
+            // Pasted at the click (100,150), then pulled back inside the 320 px wide display.
+            Assert.Equal(new System.Drawing.Point(20, 150), title.Location);
+            Assert.NotSame(title, editor.Display.Elements[2]);
+
+            App.Call(form, "MnuEditUndo_Click", null, EventArgs.Empty);
+            Assert.Equal(2, editor.Display.Elements.Count);
+            Assert.Same(editor.Display, form.Project.Displays[1]);
+
+            App.Call(form, "MnuEditRedo_Click", null, EventArgs.Empty);
+            Assert.Equal(3, editor.Display.Elements.Count);
+            Assert.Same(editor.Display, form.Project.Displays[1]);
+
+            editor.Display.Elements[0].IsSelected = true;
+            App.Call(form, "MnuEditCopy_Click", null, EventArgs.Empty);
+            App.Call(form, "MnuEditPaste_Click", null, EventArgs.Empty);
+            Assert.Equal(4, editor.Display.Elements.Count);
+            Assert.Equal("Process Value", editor.Display.Elements[3].Name);
+        }
+
+        [Fact]
+        public void SaveWritesTheProjectAndClosingAsksAboutChanges()
+        {
+            FormMain form = App.OpenSample("Save");
+            string path = form.Project.Path;
+            form.Project.Displays[1].Name = "Renamed";
+
+            App.WithDialogs(() => form.Close(), App.Answer(DialogResult.Cancel));
+            Assert.False(form.IsDisposed);
+            Assert.DoesNotContain("Renamed", File.ReadAllText(path));
+
+            App.Call(form, "TimBackup_Tick", null, EventArgs.Empty);
+            Assert.Contains("Name=\"Renamed\"", File.ReadAllText(path + ".backup"));
+            Assert.Equal(30000, App.Get<Timer>(form, "timBackup").Interval);
+
+            App.Call(form, "MnuProjectSave_Click", null, EventArgs.Empty);
+            Assert.Contains("Name=\"Renamed\"", File.ReadAllText(path));
+
+            // Nothing changed since the save: closing asks nothing.
+            App.WithDialogs(() => form.Close());
+            Assert.True(form.IsDisposed);
+        }
+    }
+}
