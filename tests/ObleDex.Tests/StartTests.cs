@@ -24,5 +24,17 @@ namespace ObleDex.Tests
             Assert.Empty(App.Notifications(form));
             Assert.Contains(form.Project.GlobalVariables, v => v.Name == "PAL1131G_DISPLAY_NUMBER");
         }
+
+        [Fact]
+        public void WithoutProjectFileTheDialogAsksAndCancelEndsWithAMessage()
+        {
+            Program.__projectFilePath = null;
+            FormMain form = new FormMain(null);
+            var dialogs = App.WithDialogs(() => form.Show(), App.Answer(DialogResult.Cancel), App.Answer(DialogResult.OK));
+
+            Assert.Contains("Open", dialogs[0].Text);
+            Assert.Contains("MessageBox", dialogs[1].GetType().Name);
+            Assert.Null(form.Project);
+        }
     }
 }
