@@ -243,6 +243,14 @@ namespace ObleDex.Tests
             return false;
         }
 
+        /// <summary>
+        /// A branch of the project tree: 0 displays, 1 frames, 2 libraries.
+        /// </summary>
+        public static TreeNode Branch(FormMain form, int index)
+        {
+            return Get<TreeView>(form, "treProject").Nodes[0].Nodes[index];
+        }
+
         public static List<string> Notifications(FormMain form)
         {
             return Get<ListView>(form, "lsvNotifications").Items.Cast<ListViewItem>().Select(i => i.Text).ToList();

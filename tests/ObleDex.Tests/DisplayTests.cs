@@ -9,11 +9,6 @@ namespace ObleDex.Tests
 {
     public class DisplayTests : WindowTests
     {
-        private static TreeNode Branch(FormMain form, int index)
-        {
-            return App.Get<TreeView>(form, "treProject").Nodes[0].Nodes[index];
-        }
-
         [Fact]
         public void AddedDisplayTakesNameAndSizeFromItsDialog()
         {
@@ -29,7 +24,7 @@ namespace ObleDex.Tests
             Display added = form.Project.Displays.Last();
             Assert.Equal("Alarms", added.Name);
             Assert.Equal(new System.Drawing.Size(480, 600), added.Size);
-            Assert.Equal("2-Alarms", Branch(form, 0).Nodes[2].Text);
+            Assert.Equal("2-Alarms", App.Branch(form, 0).Nodes[2].Text);
         }
 
         [Fact]
@@ -38,19 +33,19 @@ namespace ObleDex.Tests
             FormMain form = App.OpenSample("Order");
             TreeView tree = App.Get<TreeView>(form, "treProject");
 
-            tree.SelectedNode = Branch(form, 0).Nodes[1];
+            tree.SelectedNode = App.Branch(form, 0).Nodes[1];
             App.Call(form, "CmnuDisplayMoveUp_Click", null, EventArgs.Empty);
             Assert.Equal(new[] { "Drive", "Main" }, form.Project.Displays.Select(d => d.Name));
-            Assert.Equal(new[] { "0-Drive", "1-Main" }, Branch(form, 0).Nodes.Cast<TreeNode>().Select(n => n.Text));
+            Assert.Equal(new[] { "0-Drive", "1-Main" }, App.Branch(form, 0).Nodes.Cast<TreeNode>().Select(n => n.Text));
 
-            tree.SelectedNode = Branch(form, 0).Nodes[0];
+            tree.SelectedNode = App.Branch(form, 0).Nodes[0];
             App.WithDialogs(() => App.Call(form, "CmnuDisplayDelete_Click", null, EventArgs.Empty), App.Answer(DialogResult.No));
             Assert.Equal(2, form.Project.Displays.Count);
 
-            tree.SelectedNode = Branch(form, 0).Nodes[0];
+            tree.SelectedNode = App.Branch(form, 0).Nodes[0];
             App.WithDialogs(() => App.Call(form, "CmnuDisplayDelete_Click", null, EventArgs.Empty), App.Answer(DialogResult.Yes));
             Assert.Equal(new[] { "Main" }, form.Project.Displays.Select(d => d.Name));
-            Assert.Equal(new[] { "0-Main" }, Branch(form, 0).Nodes.Cast<TreeNode>().Select(n => n.Text));
+            Assert.Equal(new[] { "0-Main" }, App.Branch(form, 0).Nodes.Cast<TreeNode>().Select(n => n.Text));
         }
     }
 }

@@ -10,11 +10,6 @@ namespace ObleDex.Tests
 {
     public class ProjectTests : WindowTests
     {
-        private static TreeNode Branch(FormMain form, int index)
-        {
-            return App.Get<TreeView>(form, "treProject").Nodes[0].Nodes[index];
-        }
-
         [Fact]
         public void NewProjectGetsItsVisualizationFileAndWarningsForWhatIsMissing()
         {
@@ -23,7 +18,7 @@ namespace ObleDex.Tests
 
             string visualization = Path.ChangeExtension(projectFile, null) + "-visualization.xml";
             Assert.True(File.Exists(visualization));
-            Assert.Equal(new[] { "Basic", "Praxis" }, Branch(form, 2).Nodes.Cast<TreeNode>().Select(n => n.Text));
+            Assert.Equal(new[] { "Basic", "Praxis" }, App.Branch(form, 2).Nodes.Cast<TreeNode>().Select(n => n.Text));
             Assert.Empty(form.Project.GlobalVariables);
             var notes = App.Notifications(form);
             Assert.Contains(string.Format("DCP file {0} not found, no PLC variables are available.", form.Project.DCPPath), notes);
@@ -60,8 +55,8 @@ namespace ObleDex.Tests
 
             Assert.Equal(new[] { "Main", "Drive", "Drive" }, form.Project.Displays.Select(d => d.Name));
             Assert.Equal(2, form.Project.Frames.Count);
-            Assert.Equal(new[] { "0-Main", "1-Drive", "2-Drive" }, Branch(form, 0).Nodes.Cast<TreeNode>().Select(n => n.Text));
-            Assert.Equal(2, Branch(form, 1).Nodes.Count);
+            Assert.Equal(new[] { "0-Main", "1-Drive", "2-Drive" }, App.Branch(form, 0).Nodes.Cast<TreeNode>().Select(n => n.Text));
+            Assert.Equal(2, App.Branch(form, 1).Nodes.Count);
 
             FormDisplay editor = App.OpenDisplay(form, 0, 2);
             Assert.Equal(2, editor.Display.Elements.Count);
@@ -82,11 +77,11 @@ namespace ObleDex.Tests
                 libraries.Close();
             });
 
-            Assert.Equal(new[] { "Basic", "Extra" }, Branch(form, 2).Nodes.Cast<TreeNode>().Select(n => n.Text));
-            Assert.Equal(3, Branch(form, 2).Nodes[1].Nodes.Count);
+            Assert.Equal(new[] { "Basic", "Extra" }, App.Branch(form, 2).Nodes.Cast<TreeNode>().Select(n => n.Text));
+            Assert.Equal(3, App.Branch(form, 2).Nodes[1].Nodes.Count);
 
             // An element of the added library is drawn through the wrapper that library names.
-            Element text = ((Element)Branch(form, 2).Nodes[1].Nodes[1].Tag).Clone();
+            Element text = ((Element)App.Branch(form, 2).Nodes[1].Nodes[1].Tag).Clone();
             Assert.Equal("Extra:Text", text.FullName);
             using (var canvas = new System.Drawing.Bitmap(120, 24))
             {
