@@ -413,7 +413,7 @@ namespace ObleDex.Forms
 
             if (e.Button == MouseButtons.Left)
             {
-                LastMouseLocation = Coordinate.Round(e.Location, GridSize);
+                LastMouseLocation = Coordinate.Round(point, GridSize);
 
                 if (this.MainWindow.ChosenElement != null)
                 {
@@ -1315,6 +1315,9 @@ namespace ObleDex.Forms
                     }
                 }
 
+                // The panel gets the form's menu as well: Mono does not pass a right click on the
+                // panel up to the form.
+                this.pnlDrawing.ContextMenuStrip = this.ContextMenuStrip;
                 this.RefreshPanel();
             }
         }

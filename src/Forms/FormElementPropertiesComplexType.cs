@@ -22,6 +22,15 @@ namespace ObleDex.Forms
         {
             InitializeComponent();
 
+            // Rows read from a project file know only their field names; the type gives the rest.
+            foreach (ComplexTypeField field in fields.Keys)
+            {
+                ComplexTypeField definition = complexType.Fields.Find(f => f.Name == field.Name);
+                field.Type = definition.Type;
+                field.Default = definition.Default;
+                field.Description = definition.Description;
+            }
+
             _propertiesTable = new PropertiesTable(project, fields)
             {
                 AutoSize = true,

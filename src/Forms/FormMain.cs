@@ -755,7 +755,8 @@ namespace ObleDex.Forms
             {
                 // The edited Display is located in the project by Name and Size, both among
                 // displays and among frames. The undone instance replaces the project's entry, so
-                // the project and the form share the same object again.
+                // the project and the form share the same object again; the tree nodes are rebuilt
+                // to point at it too.
                 for (int i = 0; i < Project.Displays.Count; i++)
                 {
                     if (Project.Displays[i].Name == frm.Display.Name && Project.Displays[i].Size == frm.Display.Size)
@@ -776,6 +777,8 @@ namespace ObleDex.Forms
                         frm.Activate();
                     }
                 }
+                this.UpdateDisplayTreeNodes();
+                this.UpdateFrameTreeNodes();
             }
         }
 
@@ -812,6 +815,8 @@ namespace ObleDex.Forms
                         frm.Activate();
                     }
                 }
+                this.UpdateDisplayTreeNodes();
+                this.UpdateFrameTreeNodes();
             }
         }
 

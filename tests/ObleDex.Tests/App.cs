@@ -181,14 +181,25 @@ namespace ObleDex.Tests
         {
             var shown = new List<Form>();
             var queue = new Queue<Action<Form>>(answers);
+            Exception failure = null;
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
                 Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && !shown.Contains(f));
-                if (dialog != null && queue.Count > 0)
+                if (dialog != null && queue.Count > 0 && failure == null)
                 {
                     shown.Add(dialog);
-                    queue.Dequeue()(dialog);
+                    try
+                    {
+                        queue.Dequeue()(dialog);
+                    }
+                    catch (Exception ex)
+                    {
+                        // A failed answer closes the dialogs, so the test fails instead of waiting.
+                        failure = ex;
+                        foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                            open.DialogResult = DialogResult.Cancel;
+                    }
                 }
             };
             timer.Start();
@@ -201,6 +212,8 @@ namespace ObleDex.Tests
                 timer.Stop();
                 timer.Dispose();
             }
+            if (failure != null)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
             Assert.Empty(queue);
             return shown;
         }

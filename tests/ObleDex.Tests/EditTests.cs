@@ -22,7 +22,9 @@ namespace ObleDex.Tests
             App.Call(form, "MnuEditCut_Click", null, EventArgs.Empty);
             Assert.Equal(new[] { "Process Value" }, editor.Display.Elements.Select(e => e.Name));
 
-            App.Call(editor, "PnlDrawing_MouseClick", null, new MouseEventArgs(MouseButtons.Left, 1, 102, 151, 0));
+            // Clicked at display point (102,151) while zoomed in twice as large.
+            editor.Zoom = 2;
+            App.Call(editor, "PnlDrawing_MouseClick", null, new MouseEventArgs(MouseButtons.Left, 1, 204, 302, 0));
             App.Call(form, "MnuEditPaste_Click", null, EventArgs.Empty);
             App.Call(form, "MnuEditPaste_Click", null, EventArgs.Empty);
 
@@ -35,6 +37,7 @@ namespace ObleDex.Tests
             App.Call(form, "MnuEditUndo_Click", null, EventArgs.Empty);
             Assert.Equal(2, editor.Display.Elements.Count);
             Assert.Same(editor.Display, form.Project.Displays[1]);
+            Assert.Same(editor.Display, App.Branch(form, 0).Nodes[1].Tag);
 
             App.Call(form, "MnuEditRedo_Click", null, EventArgs.Empty);
             Assert.Equal(3, editor.Display.Elements.Count);

@@ -99,10 +99,12 @@ namespace ObleDex.Tests
 
             Assert.Equal(new[] { "Image", "Multiple Status" }, display.GetSelectedElements().Select(e => e.Name));
 
-            display.DeselectAllElements();
+            // A right press on an element selects it alone and gives the drawing panel its menu.
             Element title = display.Elements[0];
-            title.IsSelected = true;
-            App.Call(editor, "CmnuElementMoveTop_Click", null, EventArgs.Empty);
+            App.Call(editor, "PnlDrawing_MouseDown", null, new MouseEventArgs(MouseButtons.Right, 1, 20, 15, 0));
+            Assert.Equal(new[] { title }, display.GetSelectedElements());
+            Assert.Same(App.Get<ContextMenuStrip>(editor, "cmnuElement"), App.Get<Control>(editor, "pnlDrawing").ContextMenuStrip);
+            App.Get<ToolStripMenuItem>(editor, "cmnuElementMoveTop").PerformClick();
             Assert.Same(title, display.Elements.Last());
             App.Call(editor, "CmnuElementMoveDown_Click", null, EventArgs.Empty);
             Assert.Same(title, display.Elements[display.Elements.Count - 2]);

@@ -99,6 +99,19 @@ namespace ObleDex.Tests
             Assert.Equal("-10;50.5", Parameter(reloaded, "Range").MappedValue);
             Assert.Equal("Serif-20", Parameter(reloaded, "Font").MappedValue);
             Assert.Equal("20", Parameter(reloaded, "Limits").MappedComplexType[0].Values.First(f => f.Value == "20").Value);
+
+            // The reloaded row is edited with the field types of its complex type.
+            editor = App.OpenDisplay(form, 0, 0);
+            App.WithDialogs(() => new FormElementProperties(reloaded, editor).ShowDialog(editor), properties =>
+            {
+                App.Control<TabControl>(properties, "tabParameters").SelectedIndex = 1;
+                App.WithDialogs(() => EditorButton(properties, Parameter(reloaded, "Limits")).PerformClick(), limits =>
+                {
+                    Assert.All(App.Controls<TextBox>(limits), t => Assert.True(t.Enabled));
+                    limits.Close();
+                });
+                properties.Close();
+            });
         }
 
         [Fact]
