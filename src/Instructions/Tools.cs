@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 
@@ -128,7 +129,7 @@ namespace ObleDex.Instructions
         /// <summary>
         /// The rows after the header of the named sheet; none when the sheet is missing.
         /// </summary>
-        private static System.Collections.Generic.IEnumerable<IRow> DataRows(IWorkbook workbook, string sheetName)
+        private static IEnumerable<IRow> DataRows(IWorkbook workbook, string sheetName)
         {
             ISheet sheet = workbook.GetSheet(sheetName);
             if (sheet == null)

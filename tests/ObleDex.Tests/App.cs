@@ -168,11 +168,6 @@ namespace ObleDex.Tests
             return (T)type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
         }
 
-        public static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-        }
-
         /// <summary>
         /// Runs the action; each modal dialog it opens is handed, in order, to the next answer,
         /// which fills it in and closes it. Returns the dialogs that were shown.
