@@ -82,7 +82,10 @@ namespace ObleDex.Classes
                 var availableElements = new List<Element>();
                 FormMain.Instance.Project.Libraries.ForEach(l => availableElements.AddRange(l.Elements));
 
-                return DisplayConverter.FromXml(_redo.Pop(), availableElements);
+                // The redone state is kept as the last restored one, so the next Save pushes it
+                // back before the new state.
+                _lastUndoState = _redo.Pop();
+                return DisplayConverter.FromXml(_lastUndoState, availableElements);
             }
 
             return display;

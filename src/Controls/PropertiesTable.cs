@@ -33,9 +33,10 @@ namespace ObleDex.Controls
         // Fields of the complex type being displayed
         private Dictionary<ComplexTypeField, ComplexTypeFieldValue> _fields;
         /// <summary>
-        /// Index into the alternate-language text list, reused as the slot into `_lFontOffset`.
+        /// Index of the element's text in the alternate-language text list, reused as the slot into
+        /// `_lFontOffset`; -1 while no text names one.
         /// </summary>
-        private int _AltLangIndex;
+        private int _AltLangIndex = -1;
         private TableLayoutPanel tabVariables;
 
         // An array containin the valid ObleDex types for a TextBox attached to a button
@@ -308,8 +309,8 @@ namespace ObleDex.Controls
                         if (mappedValue != null)
                         {
                             // When alternate language is on and an alternate text exists for this
-                            // value, that text is shown in place of the primary.
-                            if (FormMain.Instance.mnuViewAltLanguage.Checked)
+                            // text, that text is shown in place of the primary.
+                            if (FormMain.Instance.mnuViewAltLanguage.Checked && ep.Type == "text")
                             {
                                 // The field is kept, not a local, because font rows and the font
                                 // button later read `_AltLangIndex` as the slot in `_lFontOffset`.
@@ -504,7 +505,9 @@ namespace ObleDex.Controls
                     {
                         if (mappedValue != null)
                         {
-                            if (FormMain.Instance.mnuViewAltLanguage.Checked)
+                            // The alternative font is shown only for a font that follows a text;
+                            // otherwise the font is shown as outside the alternative view.
+                            if (FormMain.Instance.mnuViewAltLanguage.Checked && _AltLangIndex >= 0)
                             {
                                 byte defaultFontIndex = FontsWrapper.Fonts.ContainsKey(mappedValue) == true ? FontsWrapper.Fonts[mappedValue].Index : (byte)0;
                                 // Maps the default font's index through `_lFont`, then shifts it
@@ -519,7 +522,7 @@ namespace ObleDex.Controls
                         }
                         else
                         {
-                            if (FormMain.Instance.mnuViewAltLanguage.Checked)
+                            if (FormMain.Instance.mnuViewAltLanguage.Checked && _AltLangIndex >= 0)
                             {
                                 // This branch indexes `FontsWrapper.Fonts` directly, so the
                                 // default font name must exist there or the lookup throws.
@@ -714,10 +717,11 @@ namespace ObleDex.Controls
                     f.ShowDialog();
                     if (string.IsNullOrEmpty(f.FontName)) return;
 
-                    // In alternate-language mode the parameter's own value is not changed; only
-                    // the shared font offset moves. The text assigned below still raises
-                    // TextChanged, and that handler decides what is written back.
-                    if (elementParameter != null && FormMain.Instance.mnuViewAltLanguage.Checked)
+                    // In alternate-language mode, for a font that follows a text, the parameter's
+                    // own value is not changed; only that text's font offset moves. The text
+                    // assigned below still raises TextChanged, and that handler decides what is
+                    // written back.
+                    if (elementParameter != null && FormMain.Instance.mnuViewAltLanguage.Checked && _AltLangIndex >= 0)
                     {
                         byte FindFontIdx = FontsWrapper.Fonts[f.FontName].Index; //Retrieve proposed index for font name string
                         byte defaultFontIndex = (byte)0;
@@ -732,9 +736,8 @@ namespace ObleDex.Controls
                         // The offset for the alternate language is the proposed font index minus
                         // the index the default font maps to. For example, if the chosen font is
                         // index 12 and `_lFont` maps the current font to 9, the offset is 3. When
-                        // rows are built, 459 and 460 add it back: 9 + 3 = 12. It is stored at
-                        // slot `_AltLangIndex`, which is whatever value the last text row built in
-                        // alternate-language mode left in that field.
+                        // rows are built, the font rows add it back: 9 + 3 = 12. It is stored at
+                        // slot `_AltLangIndex`, the element's text found in `_lLang`.
                         Program._lFontOffset[_AltLangIndex] = FindFontIdx - DesFontIdx; //Font offset is the difference between the proposed font index and the original font index (might be negative)
                         txtValue.Text = FontsWrapper.fontDetails[FindFontIdx].FontName; //Save new font index
                     }
@@ -1157,7 +1160,8 @@ namespace ObleDex.Controls
                 return false;
             }
 
-            string varType = _project.ExpressionResolver.GetExpressionType(expression);
+            // A project without its DCP has no resolver: no expression resolves there.
+            string varType = _project.ExpressionResolver?.GetExpressionType(expression) ?? string.Empty;
 
             Dictionary<string, List<string>> validTypes = new Dictionary<string, List<string>>();
             validTypes["lreal"] = new List<string>() { "lreal", "real", "fint" };

@@ -265,7 +265,7 @@ namespace ObleDex.Forms
             if (ShowGrid)
             {
                 ControlPaint.DrawGrid(_graphics, new Rectangle(0, 0, this.Display.Size.Width, this.Display.Size.Height),
-                    new Size(GridSize, GridSize), Color.DimGray);
+                    new Size(GridSize, GridSize), Color.FromName(Settings.Default.DefaultBackgroundColor));
             }
         }
 
@@ -1223,15 +1223,16 @@ namespace ObleDex.Forms
         }
 
         /// <summary>
-        /// Plain arrows are input keys for the form as well, so they are not used for focus
-        /// navigation.
+        /// Arrows, plain or with a modifier (Ctrl resizes), are input keys for the form as well,
+        /// so they are not used for focus navigation.
         /// </summary>
         public void FormDisplay_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
         {
-            if ((((e.KeyData == Keys.Left)) ||
-                ((e.KeyData == Keys.Up)) ||
-                ((e.KeyData == Keys.Right)) ||
-                ((e.KeyData == Keys.Down))
+            Keys keyCode = e.KeyData & Keys.KeyCode;
+            if ((((keyCode == Keys.Left)) ||
+                ((keyCode == Keys.Up)) ||
+                ((keyCode == Keys.Right)) ||
+                ((keyCode == Keys.Down))
                ))
             {
                 e.IsInputKey = true;

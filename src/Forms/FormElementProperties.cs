@@ -293,12 +293,13 @@ namespace ObleDex.Forms
                 {
                     _element.ClearCache();
 
-                    _form.RefreshPanel();
+                    _form?.RefreshPanel();
                 }
             }
             else
             {
-                if (ValidateAndUpdatePositionAndSize())
+                // Opened from the main window there is no display to validate against or refresh.
+                if (_form != null && ValidateAndUpdatePositionAndSize())
                 {
                     _element.ClearCache();
 
@@ -311,7 +312,7 @@ namespace ObleDex.Forms
             elements.Add(_element);
             Vector correctWith = new Vector(0, 0);
 
-            _form.CorrectLocation(elements, correctWith);
+            _form?.CorrectLocation(elements, correctWith);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using ObleDex.Classes;
 using ObleDex.Classes.Converters;
@@ -49,8 +50,20 @@ namespace ObleDex.Forms
             LoadItems();
         }
 
+        /// <summary>
+        /// A library whose elements are placed on a display or frame stays: without it the saved
+        /// project would not open again.
+        /// </summary>
         public void RemoveLibrary(Library library)
         {
+            Display user = _project.Displays.Concat(_project.Frames)
+                .FirstOrDefault(d => d.Elements.Exists(e => library.Elements.Exists(l => l.FullName == e.FullName)));
+            if (user != null)
+            {
+                MessageBox.Show(this, string.Format("The library {0} is used by {1} and cannot be removed.", library.Name, user.Name), "Libraries", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+
             _project.Libraries.Remove(library);
 
             LoadItems();

@@ -636,6 +636,7 @@ namespace ObleDex.Forms
                 _clipboard.AddRange(internalList);
                 // Remove external items
                 frm.Display.Elements.RemoveAll(o => internalList.Contains(o));
+                frm.OperationHistory.Save(frm.Display);
                 frm.RefreshPanel();
             }
         }
@@ -1460,10 +1461,10 @@ namespace ObleDex.Forms
 
         private void FormMain_PreviewKeyDown(object sender, PreviewKeyDownEventArgs e)
         {
-            Keys actKey = e.KeyData;
+            Keys actKey = e.KeyData & Keys.KeyCode;
 
-            // Arrow keys are marked as input keys, so they reach KeyDown instead of moving focus
-            // between controls.
+            // Arrow keys, plain or with a modifier, are marked as input keys, so they reach
+            // KeyDown instead of moving focus between controls.
             if (actKey == Keys.Right || actKey == Keys.Left || actKey == Keys.Up || actKey == Keys.Down)
                 e.IsInputKey = true;
         }

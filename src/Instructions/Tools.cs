@@ -107,6 +107,7 @@ namespace ObleDex.Instructions
                 row.CreateCell(1).SetCellValue(Program._lFont[i]);
             }
 
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             using (FileStream stream = File.Create(path))
             {
                 workbook.Write(stream);

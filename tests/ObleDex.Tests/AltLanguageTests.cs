@@ -92,6 +92,56 @@ namespace ObleDex.Tests
             Assert.True(App.Contains(cpv, System.Text.Encoding.Unicode.GetBytes("Prehled linky")));
         }
 
+        [Fact]
+        public void NewProjectSwitchesOnlyOnceEnabledAndSaveWritesItsWorkbook()
+        {
+            FormMain form = App.Open(App.CopySample("AltNew", withVisualization: false, withDcp: false));
+            ToolStripMenuItem view = App.Get<ToolStripMenuItem>(form, "mnuViewAltLanguage");
+            Assert.False(view.Enabled);
+
+            // The default workbook lies in a folder that does not exist yet.
+            string workbook = form.Project.AltLanguageFullPath;
+            if (Directory.Exists(Path.GetDirectoryName(workbook)))
+                Directory.Delete(Path.GetDirectoryName(workbook), true);
+            App.Get<ToolStripMenuItem>(form, "mnuViewEnableAltLanguage").Checked = true;
+            App.Call(form, "mnuViewEnableAltLanguage_Click", null, EventArgs.Empty);
+            Assert.True(view.Enabled);
+
+            App.Call(form, "MnuProjectSave_Click", null, EventArgs.Empty);
+            Assert.True(File.Exists(workbook));
+        }
+
+        [Fact]
+        public void AlternativeFontOffsetBelongsOnlyToTheElementsText()
+        {
+            FormMain form = App.OpenSample("AltFont");
+            App.Get<ToolStripMenuItem>(form, "mnuViewEnableAltLanguage").Checked = true;
+            App.Call(form, "mnuViewEnableAltLanguage_Click", null, EventArgs.Empty);
+            App.Get<ToolStripMenuItem>(form, "mnuViewAltLanguage").Checked = true;
+            App.Call(form, "mnuViewAltLanguage_Click", null, EventArgs.Empty);
+
+            // A Process Value with a number and no text opens.
+            FormDisplay frame = App.OpenDisplay(form, 1, 0);
+            Element value = frame.Display.Elements.First(e => e.Name == "Process Value");
+            App.WithDialogs(() => new FormElementProperties(value, frame).ShowDialog(frame), properties => properties.Close());
+
+            // A Multiple Status has no text: its own font is set, no text's offset.
+            FormDisplay editor = App.OpenDisplay(form, 0, 0);
+            Element status = editor.Display.Elements.First(e => e.Name == "Multiple Status");
+            List<int> offsets = Program._lFontOffset.ToList();
+            App.WithDialogs(() => new FormElementProperties(status, editor).ShowDialog(editor), properties =>
+            {
+                App.WithDialogs(() => App.Controls<Button>(properties).First(b => b.Tag == status.Parameters.First(p => p.Name == "Font")).PerformClick(), font =>
+                {
+                    App.Control<ListBox>(font, "lstFonts").SelectedIndex = 4;
+                    App.Call(font, "BtnOk_Click", null, EventArgs.Empty);
+                });
+                properties.Close();
+            });
+            Assert.Equal("Serif-20", status.Parameters.First(p => p.Name == "Font").MappedValue);
+            Assert.Equal(offsets, Program._lFontOffset);
+        }
+
         private static Color[] Row(Bitmap canvas, int y)
         {
             return Enumerable.Range(0, canvas.Width).Select(x => canvas.GetPixel(x, y)).ToArray();

@@ -51,6 +51,37 @@ namespace ObleDex.Tests
         }
 
         [Fact]
+        public void RedoAndCutAreStepsOfTheUndoHistory()
+        {
+            FormMain form = App.OpenSample("History");
+            FormDisplay editor = App.OpenDisplay(form, 0, 1);
+            Func<Element> title = () => editor.Display.Elements[0];
+
+            // Three moves right, two undone and one redone, then a move down: undo goes back to
+            // the redone state.
+            title().IsSelected = true;
+            for (int i = 0; i < 3; i++)
+                editor.FormDisplay_KeyDown(null, new KeyEventArgs(Keys.Right));
+            App.Call(form, "MnuEditUndo_Click", null, EventArgs.Empty);
+            App.Call(form, "MnuEditUndo_Click", null, EventArgs.Empty);
+            App.Call(form, "MnuEditRedo_Click", null, EventArgs.Empty);
+            title().IsSelected = true;
+            editor.FormDisplay_KeyDown(null, new KeyEventArgs(Keys.Down));
+            App.Call(form, "MnuEditUndo_Click", null, EventArgs.Empty);
+            Assert.Equal(new System.Drawing.Point(12, 10), title().Location);
+
+            // A paste, then a cut: one undo brings the cut element back and keeps the paste.
+            title().IsSelected = true;
+            App.Call(form, "MnuEditCopy_Click", null, EventArgs.Empty);
+            App.Call(form, "MnuEditPaste_Click", null, EventArgs.Empty);
+            editor.Display.DeselectAllElements();
+            editor.Display.Elements[1].IsSelected = true;
+            App.Call(form, "MnuEditCut_Click", null, EventArgs.Empty);
+            App.Call(form, "MnuEditUndo_Click", null, EventArgs.Empty);
+            Assert.Equal(new[] { "Text", "Process Value", "Text" }, editor.Display.Elements.Select(e => e.Name));
+        }
+
+        [Fact]
         public void SaveWritesTheProjectAndClosingAsksAboutChanges()
         {
             FormMain form = App.OpenSample("Save");

@@ -67,6 +67,10 @@ namespace ObleDex.Tests
 
             editor.FormDisplay_KeyDown(null, new KeyEventArgs(Keys.Right));
             editor.FormDisplay_KeyDown(null, new KeyEventArgs(Keys.Down));
+            // Ctrl+arrows are input keys too, not focus moves.
+            var resize = new PreviewKeyDownEventArgs(Keys.Control | Keys.Left);
+            editor.FormDisplay_PreviewKeyDown(null, resize);
+            Assert.True(resize.IsInputKey);
             editor.FormDisplay_KeyDown(null, new KeyEventArgs(Keys.Control | Keys.Left));
             Assert.Equal(new Rectangle(101, 161, 119, 24), placed.Rectangle);
 

@@ -26,6 +26,22 @@ namespace ObleDex.Tests
         }
 
         [Fact]
+        public void WithoutItsDcpAVariableIsShownAsNotFound()
+        {
+            FormMain form = App.Open(App.CopySample("NoDcp", withDcp: false));
+            FormDisplay editor = App.OpenDisplay(form, 0, 0);
+            Element value = editor.Display.Elements.First(e => e.Name == "Process Value");
+
+            App.WithDialogs(() => new FormElementProperties(value, editor).ShowDialog(editor), properties =>
+            {
+                ComboBox variable = App.Controls<ComboBox>(properties).Last(b => b.Tag == value.Parameters[0]);
+                variable.Text = "TEMPERATURE";
+                Assert.Equal(System.Drawing.Color.Red, variable.BackColor);
+                properties.Close();
+            });
+        }
+
+        [Fact]
         public void MissingLibraryIsReportedInsteadOfLoaded()
         {
             string projectFile = App.CopySample("NoLibrary");
@@ -71,7 +87,12 @@ namespace ObleDex.Tests
 
             App.WithDialogs(() => App.Call(form, "CmnuLibrariesManage_Click", null, EventArgs.Empty), libraries =>
             {
-                App.Call(libraries, "RemoveLibrary", form.Project.Libraries[1]);
+                // Refused with a message while a display or frame holds one of its elements.
+                Library praxis = form.Project.Libraries[1];
+                App.WithDialogs(() => App.Call(libraries, "RemoveLibrary", praxis), App.Answer(DialogResult.OK));
+                Assert.Contains(praxis, form.Project.Libraries);
+                form.Project.Displays.Concat(form.Project.Frames).ToList().ForEach(d => d.Elements.RemoveAll(e => e.FullName.StartsWith("Praxis:")));
+                App.Call(libraries, "RemoveLibrary", praxis);
                 App.Call(libraries, "AddLibrary", extra);
                 Assert.Equal(2, App.Control<ListBox>(libraries, "lstLibraries").Items.Count);
                 libraries.Close();
@@ -117,7 +138,12 @@ namespace ObleDex.Tests
             Assert.Equal(2, list.Items.Count);
 
             list.Items[0].Selected = true;
-            var dialogs = App.WithDialogs(() => App.Call(form, "LsvNotifications_DoubleClick", null, EventArgs.Empty), d => d.Close());
+            // Preview has no display to refresh there.
+            var dialogs = App.WithDialogs(() => App.Call(form, "LsvNotifications_DoubleClick", null, EventArgs.Empty), d =>
+            {
+                App.Control<Button>(d, "btnPreview").PerformClick();
+                d.Close();
+            });
             Assert.Equal("Process Value - Object Parameters", dialogs[0].Text);
 
             App.Call(form, "CmnuNotificationsClearSelected_Click", null, EventArgs.Empty);

@@ -26,7 +26,7 @@ namespace ObleDex.Tests
                 {
                     App.Control<TextBox>(settings, "txtGridSize").Text = "0";
                     App.Control<TextBox>(settings, "txtAutomaticBackupDelay").Text = "12";
-                    App.Control<RadioButton>(settings, "radDefaultBackgroundColorGray").Checked = true;
+                    App.Control<RadioButton>(settings, "radDefaultBackgroundColorWhite").Checked = true;
                     App.Call(settings, "BtnSave_Click", null, EventArgs.Empty);
                     refused = settings.Visible && App.Control<TextBox>(settings, "txtGridSize").BackColor == Color.Red;
                     App.Control<TextBox>(settings, "txtGridSize").Text = "5";
@@ -36,13 +36,16 @@ namespace ObleDex.Tests
                 Assert.True(refused);
                 Assert.Equal(5, FormDisplay.GridSize);
                 Assert.Equal(12000, App.Get<Timer>(form, "timBackup").Interval);
-                Assert.Equal(Color.FromArgb(128, 128, 128).ToArgb(), App.Canvas(editor).GetPixel(303, 233).ToArgb());
+                // The grid dots stand out from the chosen background.
+                Bitmap canvas = App.Canvas(editor);
+                Assert.Equal(Color.FromArgb(255, 255, 255).ToArgb(), canvas.GetPixel(303, 233).ToArgb());
+                Assert.NotEqual(Color.FromArgb(255, 255, 255).ToArgb(), canvas.GetPixel(300, 230).ToArgb());
 
                 // Kept in the user's settings file for the next run.
                 Settings.Reload();
                 Assert.Equal(5, Settings["GridSize"]);
                 Assert.Equal(12, Settings["AutomaticBackupDelay"]);
-                Assert.Equal("Gray", Settings["DefaultBackgroundColor"]);
+                Assert.Equal("White", Settings["DefaultBackgroundColor"]);
             }
             finally
             {

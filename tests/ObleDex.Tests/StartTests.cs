@@ -26,6 +26,16 @@ namespace ObleDex.Tests
         }
 
         [Fact]
+        public void SampleIsKeptAsTheProgramSavesIt()
+        {
+            // The close check compares the file with what a save would write.
+            FormMain form = App.OpenSample("Untouched");
+            string shipped = File.ReadAllText(form.Project.Path).Replace("\"Demo\"", "\"" + form.Project.Name + "\"");
+            App.Call(form, "MnuProjectSave_Click", null, EventArgs.Empty);
+            Assert.Equal(shipped, File.ReadAllText(form.Project.Path));
+        }
+
+        [Fact]
         public void WithoutProjectFileTheDialogAsksAndCancelEndsWithAMessage()
         {
             Program.__projectFilePath = null;
