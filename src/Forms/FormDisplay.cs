@@ -522,7 +522,7 @@ namespace ObleDex.Forms
                     if (selectedElements.Count == 1)
                     {
                         Rectangle rectangle = this.Display.GetSelectedElementsArea();
-                        if (!Coordinate.IsInRectangle(mouseLocation, rectangle) && !_elementBeingMoved && !_elementsBeingMoved)
+                        if (!Coordinate.IsInRectangle(mouseLocation, rectangle) && !_elementBeingMoved && !_elementsBeingMoved && _elementBeingResized == null)
                         {
                             this.Display.DeselectAllElements();
                         }

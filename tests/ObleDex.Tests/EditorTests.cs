@@ -88,6 +88,27 @@ namespace ObleDex.Tests
         }
 
         [Fact]
+        public void CornerDraggedOutwardsResizesTheElementAndKeepsItSelected()
+        {
+            FormMain form = App.OpenSample("Resize");
+            FormDisplay editor = App.OpenDisplay(form, 0, 1);
+            Element value = editor.Display.Elements[1];
+
+            App.Call(editor, "PnlDrawing_MouseClick", null, new MouseEventArgs(MouseButtons.Left, 1, 20, 60, 0));
+            App.Call(editor, "PnlDrawing_MouseDown", null, new MouseEventArgs(MouseButtons.Left, 1, 149, 79, 0));
+            System.Threading.Thread.Sleep(60);
+            // The corner square of the 140x30 element at (10,50); the pointer then leaves the
+            // element a pixel at a time before it runs ahead.
+            foreach (int step in new[] { 0, 2, 3, 41 })
+                App.Call(editor, "PnlDrawing_MouseMove", null, new MouseEventArgs(MouseButtons.Left, 0, 149 + step, 79 + step, 0));
+            App.Call(editor, "PnlDrawing_MouseUp", null, new MouseEventArgs(MouseButtons.Left, 1, 190, 120, 0));
+            App.Call(editor, "PnlDrawing_MouseMove", null, new MouseEventArgs(MouseButtons.None, 0, 190, 120, 0));
+
+            Assert.Equal(new Size(180, 70), value.Size);
+            Assert.Equal(new[] { value }, editor.Display.GetSelectedElements());
+        }
+
+        [Fact]
         public void RubberBandSelectsAndContextMenuReorders()
         {
             FormMain form = App.OpenSample("Band");
