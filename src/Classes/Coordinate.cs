@@ -33,8 +33,8 @@ namespace ObleDex.Classes
             int integralPartX = x / gridSize;
             int integralPartY = y / gridSize;
 
-            returnPoint.X = (fractionX < (gridSize / 2)) ? (integralPartX * gridSize) : ((integralPartX) * gridSize) + gridSize;
-            returnPoint.Y = (fractionY < (gridSize / 2)) ? (integralPartY * gridSize) : ((integralPartY) * gridSize) + gridSize;
+            returnPoint.X = (fractionX * 2 < gridSize) ? (integralPartX * gridSize) : ((integralPartX) * gridSize) + gridSize;
+            returnPoint.Y = (fractionY * 2 < gridSize) ? (integralPartY * gridSize) : ((integralPartY) * gridSize) + gridSize;
 
             return returnPoint;
         }
@@ -50,7 +50,7 @@ namespace ObleDex.Classes
             int fraction = value % gridSize;
             int integralPart = value / gridSize;
 
-            if (fraction < (gridSize / 2))
+            if (fraction * 2 < gridSize)
             {
                 return integralPart * gridSize;
             }

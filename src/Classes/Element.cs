@@ -82,7 +82,7 @@ namespace ObleDex.Classes
         }
 
         /// <summary>
-        /// Scale is not copied, so the clone keeps the default of 0.
+        /// The parameters are cloned too, so the copy is edited on its own.
         /// </summary>
         public Element Clone()
         {
@@ -97,6 +97,7 @@ namespace ObleDex.Classes
                 Size = Size,
                 KeepScalingRatio = KeepScalingRatio,
                 DefaultSizeRatio = DefaultSizeRatio,
+                Scale = Scale,
                 IsUpdatable = IsUpdatable,
                 Description = Description
             };

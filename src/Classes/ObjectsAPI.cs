@@ -20,6 +20,10 @@ namespace ObleDex.Classes
 
         private static int i_AltLang = 0;
 
+        // What frees the unmanaged copies made for the wrapper call on this thread.
+        [ThreadStatic]
+        private static List<Action> _release;
+
         static ObjectsAPI()
         {
             byte colorIndex = 0;
@@ -114,11 +118,13 @@ namespace ObleDex.Classes
             MethodInfo method = _libraryAssemblies[libraryPath].GetType(wrapper).GetMethod(element.FunctionName);
 
             IntPtr pPixels;
+            _release = new List<Action>();
             object[] parameters = CreateParameters(element, out pPixels, libraryPath);
 
             method.Invoke(null, parameters);
 
             Bitmap bmp = ConvertToManagedBitmap(pPixels, element.Size, libraryPath);
+            _release.ForEach(release => release());
 
             return bmp;
         }
@@ -194,11 +200,14 @@ namespace ObleDex.Classes
                         }
 
                         Marshal.StructureToPtr(obj, structPointer, false);
+                        IntPtr item = structPointer;
+                        _release.Add(() => Marshal.DestroyStructure(item, type));
                         structPointer = new IntPtr(structPointer.ToInt64() + Marshal.SizeOf(type));
 
                         i++;
                     }
 
+                    _release.Add(() => Marshal.FreeHGlobal(pArray));
                     parameters.Add(pArray);
                     parameters.Add(parameter.MappedComplexType.Count);
                 }
@@ -306,8 +315,8 @@ namespace ObleDex.Classes
                         // An empty value or a missing file gives a 1x1 bitmap of palette index 0.
                         if (!string.IsNullOrEmpty(value) && System.IO.File.Exists(sfile))
                         {
-                            var i = new Bitmap(sfile);
-                            return CreateBitmapInstance(i.Width, i.Height, out ptr, i, libraryPath);
+                            using (var i = new Bitmap(sfile))
+                                return CreateBitmapInstance(i.Width, i.Height, out ptr, i, libraryPath);
                         }
                         else
                         {
@@ -366,6 +375,7 @@ namespace ObleDex.Classes
 
             IntPtr pRange = Marshal.AllocHGlobal(Marshal.SizeOf(rangeInstance));
             Marshal.StructureToPtr(rangeInstance, pRange, true);
+            _release.Add(() => Marshal.FreeHGlobal(pRange));
 
             return pRange;
         }
@@ -472,6 +482,8 @@ namespace ObleDex.Classes
             
             IntPtr pBitmap = Marshal.AllocHGlobal(Marshal.SizeOf(bitmapInstance));
             Marshal.StructureToPtr(bitmapInstance, pBitmap, true);
+            IntPtr pixelsBlock = pPixels;
+            _release.Add(() => { Marshal.FreeHGlobal(pixelsBlock); Marshal.FreeHGlobal(pBitmap); });
 
             return pBitmap;
         }

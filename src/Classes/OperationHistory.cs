@@ -137,6 +137,8 @@ namespace ObleDex.Classes
         {
             _undo.Clear();
             _redo.Clear();
+            _lastUndoState = null;
+            _anyActionAfterUndo = false;
         }
     }
 }

@@ -200,8 +200,8 @@ namespace ObleDex.Classes
             // tree node with children eg []
             if (node.Data.Tekst.Equals("[]"))
             {
-                // Number children are indexes in order, curIndex counting dimensions; other
-                // children are walked first to set the base variable.
+                // Number children are indexes in order, curIndex counting dimensions; the first
+                // child is walked to set the base variable, and any other index cannot be resolved.
                 bool success = true;
                 int curIndex = 0;
                 foreach (ExpressionNode child in node.Nodes)
@@ -209,7 +209,7 @@ namespace ObleDex.Classes
                     if (child.Data.Typ != STTokenType.AnyNumber)
                     {
                         var pair = SearchExpressionTree(child, variableCheck, data);
-                        success &= pair.Key;
+                        success &= pair.Key && child == node.FirstChildNode;
                     }
                     else
                     {

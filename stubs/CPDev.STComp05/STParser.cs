@@ -140,7 +140,8 @@ namespace CPDev.STComp05
         }
 
         /// <summary>
-        /// Checks args.Tokens against variable := NAME { "." NAME | "[" NUMBER { "," NUMBER } "]" }
+        /// Checks args.Tokens against variable := NAME { "." NAME | "[" index { "," index } "]" },
+        /// index := NUMBER | NAME,
         /// and returns the tokens in postfix order, with "." and "[]" operator tokens after their
         /// operands. errNr is 0 on success; on error it is non-zero and the result is null.
         /// </summary>
@@ -204,7 +205,7 @@ namespace CPDev.STComp05
                         {
                             operands[i] = stack.Pop();
                         }
-                        if (!IsVariable(operands[0]) || operands.Skip(1).Any(n => n.Data.Typ != STTokenType.AnyNumber)) return false;
+                        if (!IsVariable(operands[0]) || operands.Skip(1).Any(n => n.Data.Typ != STTokenType.AnyNumber && n.Data.Typ != STTokenType.AnyName)) return false;
                         stack.Push(new ExpressionNode(token, operands));
                         break;
 
@@ -239,7 +240,7 @@ namespace CPDev.STComp05
                     int count = 0;
                     do
                     {
-                        if (!Take(input, ref pos, STTokenType.AnyNumber, output)) return ErrNumberExpected;
+                        if (!Take(input, ref pos, STTokenType.AnyNumber, output) && !Take(input, ref pos, STTokenType.AnyName, output)) return ErrNumberExpected;
                         count++;
                     }
                     while (Take(input, ref pos, STTokenType.Comma, null));

@@ -79,6 +79,13 @@ namespace ObleDex.Tests
             App.Call(form, "MnuEditCut_Click", null, EventArgs.Empty);
             App.Call(form, "MnuEditUndo_Click", null, EventArgs.Empty);
             Assert.Equal(new[] { "Text", "Process Value", "Text" }, editor.Display.Elements.Select(e => e.Name));
+
+            // A cleared history keeps nothing from before: a move, then an undo, leaves the move.
+            editor.OperationHistory.ClearHistory();
+            title().IsSelected = true;
+            editor.FormDisplay_KeyDown(null, new KeyEventArgs(Keys.Right));
+            App.Call(form, "MnuEditUndo_Click", null, EventArgs.Empty);
+            Assert.Equal(new System.Drawing.Point(13, 10), title().Location);
         }
 
         [Fact]

@@ -26,10 +26,28 @@ namespace ObleDex.Tests
         public void ExportWritesHeaderAndTheVariableAddressesOfTheDcp()
         {
             FormMain form = App.OpenSample("Export");
-            byte[] cpv = Export(form);
+            Display main = form.Project.Displays[0];
+            // A state colour read from MODE (BYTE), and a range exported under a comma-decimal culture.
+            Parameter(main, "Button", "States").MappedComplexType[0].First(f => f.Key.Name == "Color").Value.Variable = "MODE";
+            Parameter(main, "Process Value", "Range").MappedValue = "0.5;99.5";
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            byte[] cpv;
+            try
+            {
+                cpv = Export(form);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
 
             Assert.Equal(new byte[] { 32, 0, 2, 2, 0x00, 0x00, 0x00, 1 }, cpv.Take(8));
+            // The text count: one slot for each distinct text.
+            Assert.Equal(11u, BitConverter.ToUInt32(cpv, 20));
             Assert.Equal(new[] { "Export finished." }, App.Notifications(form));
+            Assert.True(App.Contains(cpv, 0x00, 0x11, 0x00));
+            Assert.True(App.Contains(cpv, new byte[] { 8, 0, 0, 0 }.Concat(BitConverter.GetBytes(0.5f)).Concat(BitConverter.GetBytes(99.5f)).ToArray()));
             // TEMPERATURE at 0005, MATRIX[2,3] at 0050 + (1*4+2)*2, MOTOR.CURRENT at 0070 + 3.
             Assert.True(App.Contains(cpv, 0x00, 0x05, 0x00));
             Assert.True(App.Contains(cpv, 0x00, 0x5C, 0x00));

@@ -55,6 +55,25 @@ namespace ObleDex.Tests
         }
 
         [Fact]
+        public void UnknownArrayPropertiesAreSkippedAndAnUnknownFrameElementIsNamed()
+        {
+            string projectFile = App.CopySample("Unknown");
+            string visualization = Path.ChangeExtension(projectFile, null) + "-visualization.xml";
+            string xml = File.ReadAllText(visualization).Replace("Name=\"States\" IsArray", "Name=\"Gone\" IsArray")
+                .Replace("<Property Name=\"Current Value\" Value=\"7\"", "<Property Name=\"Gone\" IsArray=\"True\"><Item><Field Name=\"Low\" Value=\"1\" /></Item></Property><Property Name=\"Current Value\" Value=\"7\"");
+            File.WriteAllText(visualization, xml);
+
+            FormMain form = App.Open(projectFile);
+            Assert.Empty(App.Notifications(form));
+            Assert.Equal(2, form.Project.Frames[0].Elements.Count);
+
+            File.WriteAllText(visualization, xml.Replace("FullName=\"Basic:Text\" X=\"10\" Y=\"5\"", "FullName=\"Basic:Gone\" X=\"10\" Y=\"5\""));
+            form = App.Reopen(form);
+            Assert.Null(form.Project);
+            Assert.Equal(new[] { "Cannot find element 'Basic:Gone' in libraries" }, App.Notifications(form));
+        }
+
+        [Fact]
         public void ImportAddsTheCheckedDisplaysAndFramesOfAnotherFile()
         {
             string other = Path.ChangeExtension(App.CopySample("Other"), null) + "-visualization.xml";

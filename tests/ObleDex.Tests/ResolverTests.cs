@@ -45,6 +45,7 @@ namespace ObleDex.Tests
         [InlineData("NOPE")]
         [InlineData("MOTOR.NOPE")]
         [InlineData("LEVELS[10]")]
+        [InlineData("LEVELS[speed]")]
         [InlineData("MOTOR.")]
         public void UnknownNamesBadIndexesAndMalformedExpressionsAreInvalid(string expression)
         {

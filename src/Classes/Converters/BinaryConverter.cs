@@ -348,6 +348,7 @@ namespace ObleDex.Classes.Converters
                             FormMain.Instance.AddNotification("Can't add more buttons on this page. Max 40");
                         else
                             _varCompileWarnings.Add("Can't add more buttons on this page. Max 40");
+                        data.AddRange(ConvertValue(element, parameter.Type, "0", parameter.MappedComplexType, parameter.ComplexType));
                     }
                 }
             }
@@ -601,10 +602,10 @@ namespace ObleDex.Classes.Converters
                     (fieldValue == null ? defaultValue : fieldValue.Value),
                     null,
                     null));
-            // The variable check uses the element parameter at the field's position, so the
-            // element needs at least as many parameters as the complex type has fields.
-            data.AddRange(ConvertVariable(element, element.Parameters[parameterIndex],
-                fieldValue == null ? string.Empty : fieldValue.Variable));
+            // The variable is checked against the field's own type.
+            string variable = fieldValue == null ? string.Empty : fieldValue.Variable;
+            data.AddRange(ConvertVariable(element,
+                new ElementParameter { Name = field.Name, Type = field.Type, MappedVariable = variable }, variable));
 
 
             return data.ToArray();
@@ -990,9 +991,9 @@ namespace ObleDex.Classes.Converters
             {
             }
 
-            // If the two memories end up with different lengths, textIndex skips one value before
-            // this text's index is assigned.
-            if (_textMemory.Count != _AltTextMemory.Count)
+            // With the alternative language, if the two memories end up with different lengths,
+            // textIndex skips one value before this text's index is assigned.
+            if (_project.AltLanguageEnabled && _textMemory.Count != _AltTextMemory.Count)
             {
                 textIndex++;
             }
@@ -1022,8 +1023,9 @@ namespace ObleDex.Classes.Converters
             int memIndex;
 
             // memIndex marks where this image starts, so a failure can roll image memory back to
-            // this point.
+            // this point; altMemIndex does the same for the alternate image memory.
             memIndex = _imageMemory.Count;
+            int altMemIndex = _AltImageMemory.Count;
             try
             {
                 Uri filePath = new Uri(new Uri(Program.__projectFilePath), value);
@@ -1098,6 +1100,7 @@ namespace ObleDex.Classes.Converters
                                 }
                             }
                             bm.UnlockBitmap();
+                            bm.Bitmap.Dispose();
                         }
                         else
                         {
@@ -1205,6 +1208,7 @@ namespace ObleDex.Classes.Converters
                                     }
                                 }
                                 bmalt.UnlockBitmap();
+                                bmalt.Bitmap.Dispose();
                             }
                             else
                             {
@@ -1233,6 +1237,10 @@ namespace ObleDex.Classes.Converters
                 _imageMemory.RemoveRange(memIndex, _imageMemory.Count - memIndex);
                 _imageMemory.AddRange(GetBytes((ushort)0));
                 _imageMemory.AddRange(GetBytes((ushort)0));
+                _storedImages.FindAll(x => x.OffSet == memIndex).ForEach(x => x.Size = _imageMemory.Count - memIndex);
+                _AltImageMemory.RemoveRange(altMemIndex, _AltImageMemory.Count - altMemIndex);
+                if (_project.AltLanguageEnabled)
+                    _AltImageMemory.AddRange(GetBytes((uint)0));
             }
 
             {
@@ -1248,15 +1256,15 @@ namespace ObleDex.Classes.Converters
 
         private static byte[] ConvertValueRange(string value)
         {
-            // The expected form is "min;max". The floats are parsed with the current culture,
-            // unlike the other float values, which use invariant culture.
+            // The expected form is "min;max". Like the other float values, the floats are parsed
+            // with invariant culture.
             string[] values = value.Split(';');
 
             List<byte> data = new List<byte>();
 
             data.AddRange(GetBytes((uint) 8));
-            data.AddRange(BitConverter.GetBytes(float.Parse(values[0])));
-            data.AddRange(BitConverter.GetBytes(float.Parse(values[1])));
+            data.AddRange(BitConverter.GetBytes(float.Parse(values[0], CultureInfo.InvariantCulture)));
+            data.AddRange(BitConverter.GetBytes(float.Parse(values[1], CultureInfo.InvariantCulture)));
 
             return data.ToArray();
         }

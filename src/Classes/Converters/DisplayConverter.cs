@@ -180,8 +180,10 @@ namespace ObleDex.Classes.Converters
                 foreach (XmlNode arrayNode in objectNode.SelectNodes("Properties/Property[@IsArray]"))
                 {
                     string parameterName = arrayNode.Attributes["Name"].Value;
-                    // A name matching no parameter leaves this null and the Add below throws.
+                    // As with the other properties, a name matching no parameter is skipped.
                     ElementParameter parameter = element.Parameters.Find(p => p.Name == parameterName);
+                    if (parameter == null)
+                        continue;
 
                     foreach (XmlNode itemNode in arrayNode.SelectNodes("Item"))
                     {

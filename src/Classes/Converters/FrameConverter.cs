@@ -127,9 +127,14 @@ namespace ObleDex.Classes.Converters
                     Convert.ToInt32(objectNode.Attributes["Width"].Value),
                     Convert.ToInt32(objectNode.Attributes["Height"].Value));
 
-                // Unlike the display loader there is no null check, so an unknown FullName fails
-                // on the next line with a NullReferenceException instead of a named error.
                 Element sampleElement = availableElements.Find(e => e.FullName == element.FullName);
+
+                // As in the display loader, an element whose library is gone stops the whole
+                // project load with a named error.
+                if (sampleElement == null)
+                {
+                    throw new Exception(string.Format("Cannot find element '{0}' in libraries", element.FullName));
+                }
 
                 element.FunctionName = sampleElement.FunctionName;
                 element.Identifier = sampleElement.Identifier;
@@ -179,9 +184,10 @@ namespace ObleDex.Classes.Converters
                 foreach (XmlNode arrayNode in objectNode.SelectNodes("Properties/Property[@IsArray]"))
                 {
                     string parameterName = arrayNode.Attributes["Name"].Value;
-                    // No null check: an array property whose name matches no library parameter
-                    // throws when items are added below.
+                    // As with the other properties, a name matching no parameter is skipped.
                     ElementParameter parameter = element.Parameters.Find(p => p.Name == parameterName);
+                    if (parameter == null)
+                        continue;
 
                     foreach (XmlNode itemNode in arrayNode.SelectNodes("Item"))
                     {
