@@ -222,6 +222,8 @@ namespace ObleDex.Forms
             Size newClientSize = new Size(this.Display.Size.Width * _zoom, this.Display.Size.Height * _zoom);
             this.pnlDrawing.Size = newClientSize;
 
+            _graphics?.Dispose();
+            _bitmap?.Dispose();
             _bitmap = new Bitmap(this.Display.Size.Width, this.Display.Size.Height);
             _graphics = Graphics.FromImage(_bitmap);
             _graphics.FillRectangle(new SolidBrush(Color.FromName(Settings.Default.DefaultBackgroundColor)), 0, 0, this.Display.Size.Width, this.Display.Size.Height);
@@ -329,6 +331,7 @@ namespace ObleDex.Forms
                     { 
                         SolidBrush brush = new SolidBrush(Color.Black);
                         _graphics.FillRectangle(brush, this.Display.Elements[i].Location.X, this.Display.Elements[i].Location.Y, this.Display.Elements[i].Size.Width - 1, this.Display.Elements[i].Size.Height - 1);
+                        brush.Dispose();
                     }
 
                     // A frame with a width of 0 or less is drawn dashed only while
@@ -345,6 +348,7 @@ namespace ObleDex.Forms
                     {
                         _graphics.DrawRectangle(blue, this.Display.Elements[i].Location.X, this.Display.Elements[i].Location.Y, this.Display.Elements[i].Size.Width - 1, this.Display.Elements[i].Size.Height - 1);
                     }
+                    blue.Dispose();
 
                     // Item3 is a 1-based position among the nodes under framesTreeNode. A value of
                     // 0, or one past the last node, shows nothing. The embedded elements are drawn
@@ -468,13 +472,14 @@ namespace ObleDex.Forms
         /// </summary>
         protected void PnlDrawing_MouseDoubleClick(object sender, MouseEventArgs e)
         {
-            Point location = new Point() { X = (~pnlDrawing.AutoScrollPosition.X + e.Location.X) / _zoom, Y = (~pnlDrawing.AutoScrollPosition.Y + e.Location.Y) / _zoom };
+            Point location = new Point() { X = (-pnlDrawing.AutoScrollPosition.X + e.Location.X) / _zoom, Y = (-pnlDrawing.AutoScrollPosition.Y + e.Location.Y) / _zoom };
             Element element = this.Display.GetElement(location);
 
             if (element != null && e.Button == MouseButtons.Left)
             {
                 FormElementProperties formElementProperties = new FormElementProperties(element, this);
                 formElementProperties.ShowDialog(this);
+                formElementProperties.Dispose();
                 this.OperationHistory.Save(Display);
             }
         }
@@ -1034,6 +1039,7 @@ namespace ObleDex.Forms
                     {
                         FormElementProperties formElementProperties = new FormElementProperties(elements[0], this);
                         formElementProperties.ShowDialog(this);
+                        formElementProperties.Dispose();
 
                         this.MdiParent.Focus();
 
@@ -1073,6 +1079,7 @@ namespace ObleDex.Forms
             {
                 FormElementProperties formElementProperties = new FormElementProperties(element, this);
                 formElementProperties.ShowDialog(this);
+                formElementProperties.Dispose();
                 this.MdiParent.Focus();
 
                 this.OperationHistory.Save(Display);
@@ -1275,6 +1282,7 @@ namespace ObleDex.Forms
                 if (selectedElements.Count == 1 && selectedElements[0] == element)
                 {
                     this.ContextMenuStrip = this.cmnuElement;
+                    this.ContextMenuStrip.Items[0].Enabled = true;
                     this.ContextMenuStrip.Tag = element;
                 }
                 else
@@ -1325,7 +1333,7 @@ namespace ObleDex.Forms
 
         /// <summary>
         /// Returns the last canvas rendered at native size, without zoom. It is null until the
-        /// first full paint after loading and is replaced by each later paint.
+        /// first full paint after loading and is replaced, and disposed, by each later paint.
         /// </summary>
         public Image GetDisplayImage()
         {

@@ -96,6 +96,7 @@ namespace ObleDex.Forms
                 // in the parameter.
                 FormElementPropertiesComplexType form = new FormElementPropertiesComplexType(_parameter.ComplexType, data, _project);
                 form.ShowDialog();
+                form.Dispose();
             }
         }
 

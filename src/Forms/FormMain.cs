@@ -248,7 +248,7 @@ namespace ObleDex.Forms
             // Strips the extension to get the project name. For example, "Plant.xml" gives
             // "Plant", and the project data is then read from "Plant-visualization.xml" in the
             // same folder.
-            string projectName = pFileInfo.Name.Replace(pFileInfo.Extension, string.Empty);
+            string projectName = Path.GetFileNameWithoutExtension(pFileInfo.Name);
             string projectFile = Path.Combine(pFileInfo.DirectoryName, projectName + "-visualization.xml");
 
             bool CreatedNew;
@@ -302,11 +302,11 @@ namespace ObleDex.Forms
 
             // Loads the project data file, which may have been created just above.
             XmlDocument xmlDocument = new XmlDocument();
-            xmlDocument.Load(projectFile);
 
             // Project
             try // Parse error when loading
             {
+                xmlDocument.Load(projectFile);
                 this.Project = ProjectConverter.FromXml(xmlDocument.DocumentElement);
             }
             catch (Exception ex)
@@ -460,10 +460,6 @@ namespace ObleDex.Forms
                     {
                         ProjectConverter.ToXml(this.Project, xmlWriter);
                     }
-                    // When alternative language is enabled, the language file is written here,
-                    // during the comparison and before the user answers the prompt.
-                    if (Project.AltLanguageEnabled) Tools.ExportLanguageFile(Project.AltLanguageFullPath, this);
-
                     // The writer has filled the stream, so it is rewound before the reader starts
                     // from the beginning.
                     ms.Position = 0;
@@ -533,6 +529,7 @@ namespace ObleDex.Forms
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
         private void MnuProjectSave_Click(object sender, EventArgs e)
         {
+            if (this.Project == null) return;
             XmlWriterSettings settings = new XmlWriterSettings() { Indent = true };
             using (XmlWriter xmlWriter = XmlWriter.Create(this.Project.Path, settings))
             {
@@ -581,6 +578,11 @@ namespace ObleDex.Forms
             try
             {
                 BinaryConverter.Convert(Project);
+
+                if (Instance != null)
+                {
+                    AddNotification(NotificationTypeEnum.Information, Translations.ExportFinished);
+                }
             }
             catch (Exception ex)
             {
@@ -590,11 +592,6 @@ namespace ObleDex.Forms
             // The alternative-language file is written after conversion, even when conversion
             // reported an error.
             if (Project.AltLanguageEnabled) Tools.ExportLanguageFile(Project.AltLanguageFullPath, null);
-
-            if (Instance != null)
-            {
-                AddNotification(NotificationTypeEnum.Information, Translations.ExportFinished);
-            }
 
             this.Cursor = Cursors.Default;
         }
@@ -634,6 +631,11 @@ namespace ObleDex.Forms
                 List<Element> internalList;
                 internalList = frm.Display.GetSelectedElements();
                 _clipboard.AddRange(internalList);
+                foreach (Element oE in internalList)
+                {
+                    if (oE.Name == "Frame") frm.Display.NFrames--;
+                    if (oE.Name == "Button") frm.Display.NButtons--;
+                }
                 // Remove external items
                 frm.Display.Elements.RemoveAll(o => internalList.Contains(o));
                 frm.OperationHistory.Save(frm.Display);
@@ -754,13 +756,13 @@ namespace ObleDex.Forms
 
             if (frm != null)
             {
-                // The edited Display is located in the project by Name and Size, both among
-                // displays and among frames. The undone instance replaces the project's entry, so
+                // The edited Display is located in the project as the same instance, among
+                // displays or among frames. The undone instance replaces the project's entry, so
                 // the project and the form share the same object again; the tree nodes are rebuilt
                 // to point at it too.
                 for (int i = 0; i < Project.Displays.Count; i++)
                 {
-                    if (Project.Displays[i].Name == frm.Display.Name && Project.Displays[i].Size == frm.Display.Size)
+                    if (Project.Displays[i] == frm.Display)
                     {
                         frm.Display = frm.OperationHistory.Undo(frm.Display);
                         Project.Displays[i] = frm.Display;
@@ -770,7 +772,7 @@ namespace ObleDex.Forms
                 }
                 for (int i = 0; i < Project.Frames.Count; i++)
                 {
-                    if (Project.Frames[i].Name == frm.Display.Name && Project.Frames[i].Size == frm.Display.Size)
+                    if (Project.Frames[i] == frm.Display)
                     {
                         frm.Display = frm.OperationHistory.Undo(frm.Display);
                         Project.Frames[i] = frm.Display;
@@ -798,7 +800,7 @@ namespace ObleDex.Forms
                 // the instance returned by the history.
                 for (int i = 0; i < Project.Displays.Count; i++)
                 {
-                    if (Project.Displays[i].Name == frm.Display.Name && Project.Displays[i].Size == frm.Display.Size)
+                    if (Project.Displays[i] == frm.Display)
                     {
                         frm.Display = frm.OperationHistory.Redo(frm.Display);
                         Project.Displays[i] = frm.Display;
@@ -808,7 +810,7 @@ namespace ObleDex.Forms
                 }
                 for (int i = 0; i < Project.Frames.Count; i++)
                 {
-                    if (Project.Frames[i].Name == frm.Display.Name && Project.Frames[i].Size == frm.Display.Size)
+                    if (Project.Frames[i] == frm.Display)
                     {
                         frm.Display = frm.OperationHistory.Redo(frm.Display);
                         Project.Frames[i] = frm.Display;
@@ -1034,6 +1036,7 @@ namespace ObleDex.Forms
                     this.UpdateDisplayTreeNodes();
                     this.UpdateFrameTreeNodes();
                 }
+                tempForm.Dispose();
             }
         }
 
@@ -1204,6 +1207,7 @@ namespace ObleDex.Forms
                     this.UpdateFrameTreeNodes();
                     this.UpdateDisplayTreeNodes();
                 }
+                tempForm.Dispose();
             }
         }
 
@@ -1454,7 +1458,7 @@ namespace ObleDex.Forms
             FormDisplay frm = this.GetActiveDisplayForm();
             if (frm != null)
             {
-                Clipboard.SetImage(frm.GetDisplayImage());
+                Clipboard.SetImage(new Bitmap(frm.GetDisplayImage()));
             }
         }
 
@@ -1604,6 +1608,7 @@ namespace ObleDex.Forms
                 {
                     FormElementProperties frm = new FormElementProperties(element, this);
                     frm.ShowDialog(this);
+                    frm.Dispose();
                 }
             }
         }

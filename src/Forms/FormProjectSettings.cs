@@ -55,7 +55,7 @@ namespace ObleDex.Forms
             // Fallback folder resolved three levels above the project path, used only when no font
             // file is set.
             Uri resourceDirectory = new Uri(projectDirectory, @"..\..\..\Firmware\");
-            if(_project.FontFile.ToString() != null)
+            if(!String.IsNullOrEmpty(_project.FontFile))
             {
                 // A relative font path resolves against the project path; an absolute one replaces
                 // it.
@@ -94,6 +94,7 @@ namespace ObleDex.Forms
                     _project.FontFile = fileUri.LocalPath;
                 }
             }
+            openFileDialog.Dispose();
 
             // Runs even when the file dialog is cancelled, so the currently stored font file is
             // reloaded.

@@ -107,6 +107,10 @@ namespace ObleDex.Tests
             App.Call(form, "mnuViewEnableAltLanguage_Click", null, EventArgs.Empty);
             Assert.True(view.Enabled);
 
+            // Closing writes the workbook only when the user chooses to save.
+            App.WithDialogs(() => form.Close(), App.Answer(DialogResult.Cancel));
+            Assert.False(File.Exists(workbook));
+
             App.Call(form, "MnuProjectSave_Click", null, EventArgs.Empty);
             Assert.True(File.Exists(workbook));
         }

@@ -82,6 +82,27 @@ namespace ObleDex.Tests
         }
 
         [Fact]
+        public void UndoAndRedoReplaceOnlyTheDisplayOfTheirEditor()
+        {
+            FormMain form = App.OpenSample("Alike");
+            // Two displays added with the default name and size.
+            for (int i = 0; i < 2; i++)
+                App.WithDialogs(() => App.Call(form, "CmnuDisplaysAdd_Click", null, EventArgs.Empty), dialog => dialog.Close());
+            Display first = form.Project.Displays[2];
+            FormDisplay editor = App.OpenDisplay(form, 0, 3);
+
+            form.ChosenElement = form.Project.Libraries[0].Elements.First(e => e.Name == "Text");
+            App.Call(editor, "PnlDrawing_MouseClick", null, new MouseEventArgs(MouseButtons.Left, 1, 20, 20, 0));
+            App.Call(form, "MnuEditUndo_Click", null, EventArgs.Empty);
+            Assert.Empty(editor.Display.Elements);
+            Assert.Equal(new[] { first, editor.Display }, form.Project.Displays.Skip(2));
+
+            App.Call(form, "MnuEditRedo_Click", null, EventArgs.Empty);
+            Assert.Single(editor.Display.Elements);
+            Assert.Equal(new[] { first, editor.Display }, form.Project.Displays.Skip(2));
+        }
+
+        [Fact]
         public void SaveWritesTheProjectAndClosingAsksAboutChanges()
         {
             FormMain form = App.OpenSample("Save");

@@ -124,6 +124,14 @@ namespace ObleDex.Tests
 
             Assert.Equal(new[] { "Image", "Multiple Status" }, display.GetSelectedElements().Select(e => e.Name));
 
+            // Properties is off on a right press inside the selection, on again for one element.
+            ToolStripItem properties = App.Get<ContextMenuStrip>(editor, "cmnuElement").Items[0];
+            App.Call(editor, "PnlDrawing_MouseDown", null, new MouseEventArgs(MouseButtons.Right, 1, 20, 110, 0));
+            Assert.False(properties.Enabled);
+            App.Call(editor, "PnlDrawing_MouseClick", null, new MouseEventArgs(MouseButtons.Left, 1, 20, 110, 0));
+            App.Call(editor, "PnlDrawing_MouseDown", null, new MouseEventArgs(MouseButtons.Right, 1, 20, 110, 0));
+            Assert.True(properties.Enabled);
+
             // A right press on an element selects it alone and gives the drawing panel its menu.
             Element title = display.Elements[0];
             App.Call(editor, "PnlDrawing_MouseDown", null, new MouseEventArgs(MouseButtons.Right, 1, 20, 15, 0));
