@@ -189,7 +189,7 @@ namespace ObleDex.Controls
 
             if (!string.IsNullOrEmpty(tooltipText))
             {
-                ToolTip tipDescription = new ToolTip { IsBalloon = true };
+                ToolTip tipDescription = new ToolTip(components) { IsBalloon = true };
                 tipDescription.SetToolTip(lbl, tooltipText);
                 // Besides the hover tip, the description is also shown once, for 15 seconds, when
                 // the table already has a window to show it on (Mono throws without one).
@@ -364,8 +364,7 @@ namespace ObleDex.Controls
                             btnValue.Enabled = false;
 
                         // A colour button shows its palette colour, from the mapped value or else
-                        // the default. Both go through `GetColorFromString`, so the one used must
-                        // parse as a byte.
+                        // the default.
                         if (epType == "color")
                         {
                             if (!string.IsNullOrEmpty(epMappedValue))
@@ -873,7 +872,9 @@ namespace ObleDex.Controls
             if (txtBox.Tag is ElementParameter) // Element Parameter
             {
                 ElementParameter ep = (ElementParameter)txtBox.Tag;
-                if (FormMain.Instance.mnuViewAltLanguage.Checked)
+                // Only texts, and a font that follows a text, have alternate-language values;
+                // other values are stored as typed in either mode.
+                if (FormMain.Instance.mnuViewAltLanguage.Checked && (ep.Type == "text" || (ep.Type == "font" && _AltLangIndex >= 0)))
                 {
                     // In alternate-language mode the edit goes into `_lAltLang` at the slot of the
                     // primary text. The primary `MappedValue` is left unchanged. If the primary
@@ -1414,10 +1415,13 @@ namespace ObleDex.Controls
         /// </summary>
         private Color GetColorFromString(string value)
         {
-            // `byte.Parse` throws on null, empty or out-of-range text, so callers must pass a
-            // colour that is already valid.
-            byte b = byte.Parse(value);
-            return ObjectsAPI.PaletteByIndex[b];
+            // A value typed into the colour box is stored as typed; one that is no palette index
+            // leaves the button its default colour.
+            byte b;
+            Color color;
+            if (byte.TryParse(value, out b) && ObjectsAPI.PaletteByIndex.TryGetValue(b, out color))
+                return color;
+            return Color.Empty;
         }
 
         #region Designer
@@ -1441,6 +1445,7 @@ namespace ObleDex.Controls
         /// </summary>
         private void InitializeComponent()
         {
+            components = new Container();
             tabVariables = new TableLayoutPanel();
             SuspendLayout();
             // 

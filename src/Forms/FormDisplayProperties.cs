@@ -47,12 +47,17 @@ namespace ObleDex.Forms
 
         /// <summary>
         /// Every way of closing, including Escape, writes the three text boxes back to the display,
-        /// so there is no cancel path.
+        /// so there is no cancel path. A size box that holds no number keeps the display's value.
         /// </summary>
         private void FormDisplayProperties_FormClosing(object sender, FormClosingEventArgs e)
         {
             _display.Name = txtName.Text;
-            _display.Size = new System.Drawing.Size(Convert.ToInt32(txtSizeWidth.Text), Convert.ToInt32(txtSizeHeight.Text));
+            int width, height;
+            if (!int.TryParse(txtSizeWidth.Text, out width))
+                width = _display.Size.Width;
+            if (!int.TryParse(txtSizeHeight.Text, out height))
+                height = _display.Size.Height;
+            _display.Size = new System.Drawing.Size(width, height);
         }
 
         protected override void Dispose(bool disposing)

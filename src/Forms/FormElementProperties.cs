@@ -11,8 +11,8 @@ namespace ObleDex.Forms
 {
     /// <summary>
     /// Shows one tab per visible parameter group, followed by the fixed position and size tab. Tab
-    /// index i is served by _propertiesTables[i]. Any index at or past that count is treated as the
-    /// position and size tab.
+    /// index i is served by _propertiesTables[i] (null for the States tab). Any index at or past
+    /// that count is treated as the position and size tab.
     /// </summary>
     public class FormElementProperties : Form
     {
@@ -90,12 +90,14 @@ namespace ObleDex.Forms
             foreach (KeyValuePair<string, List<ElementParameter>> group in _groups)
             {
                 // The States group of Button and Multiple Status elements uses a StatesTable
-                // instead. It is not added to _propertiesTables.
+                // instead. Its slot in _propertiesTables is null, so later tabs keep their index.
                 if (group.Value[0].Group == "States" && (element.Name == "Button" || element.Name == "Multiple Status"))
                 {
                     StatesTable statesTable = new StatesTable(_element, _project, group.Value);
                     statesTable.AutoSize = true;
                     statesTable.Dock = DockStyle.Fill;
+
+                    _propertiesTables.Add(null);
 
                     tabParameters.TabPages.Add(group.Key, group.Key);
                     tabParameters.TabPages[group.Key].Controls.Add(statesTable);
@@ -141,7 +143,7 @@ namespace ObleDex.Forms
         {
             if (tabParameters.SelectedIndex < _propertiesTables.Count)
             {
-                if (_propertiesTables[tabParameters.SelectedIndex].ValidateTextBoxes())
+                if (_propertiesTables[tabParameters.SelectedIndex]?.ValidateTextBoxes() != false)
                 {
                     _element.ClearCache();
                     _element.IsUpdatable = chbUpdatable.Checked;
@@ -254,8 +256,6 @@ namespace ObleDex.Forms
 
             // Setting the minimum and maximum to the same size stops the user from resizing.
             MinimumSize = MaximumSize = new Size(width, height);
-            if (_form != null)
-                _form.Size = new Size(width, height);
 
             Refresh();
             DrawingControl.ResumeDrawing(this);
@@ -269,7 +269,7 @@ namespace ObleDex.Forms
         {
             if (_currentTabIndex < _propertiesTables.Count)
             {
-                if (!_propertiesTables[_currentTabIndex].ValidateTextBoxes())
+                if (_propertiesTables[_currentTabIndex]?.ValidateTextBoxes() == false)
                     e.Cancel = true;
             }
             else
@@ -289,7 +289,7 @@ namespace ObleDex.Forms
         {
             if (tabParameters.SelectedIndex < _propertiesTables.Count)
             {
-                if (_propertiesTables[tabParameters.SelectedIndex].ValidateTextBoxes())
+                if (_propertiesTables[tabParameters.SelectedIndex]?.ValidateTextBoxes() != false)
                 {
                     _element.ClearCache();
 

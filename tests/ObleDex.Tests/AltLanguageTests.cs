@@ -120,10 +120,16 @@ namespace ObleDex.Tests
             App.Get<ToolStripMenuItem>(form, "mnuViewAltLanguage").Checked = true;
             App.Call(form, "mnuViewAltLanguage_Click", null, EventArgs.Empty);
 
-            // A Process Value with a number and no text opens.
+            // A Process Value with a number and no text opens, and a number is stored as typed.
             FormDisplay frame = App.OpenDisplay(form, 1, 0);
             Element value = frame.Display.Elements.First(e => e.Name == "Process Value");
-            App.WithDialogs(() => new FormElementProperties(value, frame).ShowDialog(frame), properties => properties.Close());
+            ElementParameter decimals = value.Parameters.First(p => p.Name == "Decimals");
+            App.WithDialogs(() => new FormElementProperties(value, frame).ShowDialog(frame), properties =>
+            {
+                App.Controls<TextBox>(properties).First(t => t.Tag == decimals).Text = "3";
+                properties.Close();
+            });
+            Assert.Equal("3", decimals.MappedValue);
 
             // A Multiple Status has no text: its own font is set, no text's offset.
             FormDisplay editor = App.OpenDisplay(form, 0, 0);

@@ -25,6 +25,16 @@ namespace ObleDex.Tests
             Assert.Equal("Alarms", added.Name);
             Assert.Equal(new System.Drawing.Size(480, 600), added.Size);
             Assert.Equal("2-Alarms", App.Branch(form, 0).Nodes[2].Text);
+
+            // A size box left without a number keeps that size.
+            App.Get<TreeView>(form, "treProject").SelectedNode = App.Branch(form, 0).Nodes[2];
+            App.WithDialogs(() => App.Call(form, "CmnuDisplayProperties_Click", null, EventArgs.Empty), dialog =>
+            {
+                App.Control<TextBox>(dialog, "txtSizeWidth").Text = "";
+                App.Control<TextBox>(dialog, "txtSizeHeight").Text = "400";
+                dialog.Close();
+            });
+            Assert.Equal(new System.Drawing.Size(480, 400), added.Size);
         }
 
         [Fact]

@@ -38,6 +38,7 @@ namespace ObleDex.Tests
             FormMain form = App.OpenSample("Editors");
             FormDisplay editor = App.OpenDisplay(form, 0, 0);
             Element value = editor.Display.Elements.First(e => e.Name == "Process Value");
+            Size editorSize = editor.Size;
             var dialog = new FormElementProperties(value, editor);
 
             App.WithDialogs(() => dialog.ShowDialog(editor), properties =>
@@ -79,6 +80,8 @@ namespace ObleDex.Tests
                 properties.Close();
             });
 
+            // Switching tabs sizes the dialog, not the editor.
+            Assert.Equal(editorSize, editor.Size);
             Assert.Equal("-10;50.5", Parameter(value, "Range").MappedValue);
             Assert.Equal("bar", Parameter(value, "Unit").MappedValue);
             Assert.Equal("Serif-20", Parameter(value, "Font").MappedValue);
@@ -115,7 +118,7 @@ namespace ObleDex.Tests
         }
 
         [Fact]
-        public void InvalidRangeKeepsTheDialogOpen()
+        public void InvalidValuesKeepTheDialogOpen()
         {
             FormMain form = App.OpenSample("Invalid");
             FormDisplay editor = App.OpenDisplay(form, 0, 0);
@@ -134,6 +137,33 @@ namespace ObleDex.Tests
 
             Assert.True(stayedOpen);
             Assert.Equal("0;10", Parameter(value, "Range").MappedValue);
+
+            // A group that a library puts after the States group is checked as its own tab.
+            Element button = editor.Display.Elements.First(e => e.Name == "Button");
+            Parameter(button, "Text Color").Group = "States";
+            Parameter(button, "Color").Group = "Colors";
+            App.WithDialogs(() => new FormElementProperties(button, editor).ShowDialog(editor), properties =>
+            {
+                TabControl tabs = App.Control<TabControl>(properties, "tabParameters");
+                tabs.SelectedTab = tabs.TabPages["Colors"];
+                TextBox color = ValueBox(properties, Parameter(button, "Color"));
+                color.Text = "abc";
+                properties.Close();
+                stayedOpen = properties.Visible && color.BackColor == Color.Red;
+                color.Text = "5";
+                properties.Close();
+            });
+            Assert.True(stayedOpen);
+
+            // A stored colour that is no palette index still opens.
+            Parameter(value, "Text Color").MappedValue = "300";
+            App.WithDialogs(() => new FormElementProperties(value, editor).ShowDialog(editor), properties =>
+            {
+                TextBox color = ValueBox(properties, Parameter(value, "Text Color"));
+                Assert.Equal("300", color.Text);
+                color.Text = "5";
+                properties.Close();
+            });
         }
 
         [Fact]
