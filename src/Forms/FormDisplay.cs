@@ -480,6 +480,7 @@ namespace ObleDex.Forms
                 FormElementProperties formElementProperties = new FormElementProperties(element, this);
                 formElementProperties.ShowDialog(this);
                 formElementProperties.Dispose();
+                this.MdiParent.Focus();
                 this.OperationHistory.Save(Display);
             }
         }

@@ -74,6 +74,10 @@ namespace ObleDex.Tests
             editor.FormDisplay_KeyDown(null, new KeyEventArgs(Keys.Control | Keys.Left));
             Assert.Equal(new Rectangle(101, 161, 119, 24), placed.Rectangle);
 
+            // After the properties dialog opened by a double-click, keys reach the editor again.
+            App.WithDialogs(() => App.Call(editor, "PnlDrawing_MouseDoubleClick", null, new MouseEventArgs(MouseButtons.Left, 2, 105, 165, 0)), dialog => dialog.Close());
+            Assert.True(form.ContainsFocus);
+
             // Moving is all or nothing: at the right edge nothing moves further right.
             placed.Location = new Point(320 - 119, 161);
             editor.FormDisplay_KeyDown(null, new KeyEventArgs(Keys.Right));
