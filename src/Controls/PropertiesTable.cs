@@ -39,7 +39,7 @@ namespace ObleDex.Controls
         private int _AltLangIndex = -1;
         private TableLayoutPanel tabVariables;
 
-        // An array containin the valid ObleDex types for a TextBox attached to a button
+        // An array containing the valid ObleDex types for a TextBox attached to a button
         private string[] _typesTextBoxes = { "int", "bool", "float", "color", "range", "text", "font", "image", "var", "lreal" };
 
         // An array containing the valid ObleDex types for a Button
@@ -140,8 +140,8 @@ namespace ObleDex.Controls
                 // variable box.
                 tabVariables.RowStyles.Add(new RowStyle(SizeType.Absolute, 30.0f));
 
-                AddLabel(parameter.Name, false, parameter.Description);  // paraneter name
-                AddLabel(parameter.Type, false, string.Empty);  // paraneter type
+                AddLabel(parameter.Name, false, parameter.Description);  // parameter name
+                AddLabel(parameter.Type, false, string.Empty);  // parameter type
 
                 // Setting default parameter
                 AddLabel(!string.IsNullOrEmpty(parameter.Default) ? parameter.Default : Translations.NoDefaultParameterValue,
@@ -159,8 +159,8 @@ namespace ObleDex.Controls
         {
             tabVariables.RowStyles.Add(new RowStyle(SizeType.Absolute, 30.0f));
 
-            AddLabel(field.Name, false, field.Description);  // paraneter name
-            AddLabel(field.Type, false, string.Empty);  // paraneter type
+            AddLabel(field.Name, false, field.Description);  // parameter name
+            AddLabel(field.Type, false, string.Empty);  // parameter type
 
             // Setting default parameter
             AddLabel(!string.IsNullOrEmpty(field.Default) ? field.Default : Translations.NoDefaultParameterValue,
@@ -176,7 +176,7 @@ namespace ObleDex.Controls
         /// Adds a label
         /// </summary>
         /// <param name="Text">Sets the label text</param>
-        /// <param name="smaller">Allows to set a smaller Font size for the desciption of Value and Variable</param>
+        /// <param name="smaller">Allows to set a smaller Font size for the description of Value and Variable</param>
         private void AddLabel(string text, bool smaller, string tooltipText)
         {
             Label lbl = new Label()
@@ -239,7 +239,7 @@ namespace ObleDex.Controls
                         cBox_Value = ep.Default;
                     }
 
-                    // Checks wether the checkbox should be checked or not
+                    // Checks whether the checkbox should be checked or not
                     if (cBox_Value == "True" || cBox_Value == "true")
                     {
                         cBox_State = true;
@@ -689,7 +689,7 @@ namespace ObleDex.Controls
             }
 
             // The text box must be the first control in the button's panel and the button the
-            // second; 638 relies on the same order to paint the button.
+            // second; the colour branch below relies on the same order to paint the button.
             TextBox txtValue = (TextBox)btnValue.Parent.Controls[0];
 
             if (type != null)
@@ -776,8 +776,8 @@ namespace ObleDex.Controls
                             {
                                 string mappedValueAltBitmap = Program._lAltBmp[BmpIdx];
                                 // Alternate bitmap entries are stored relative to the project
-                                // file, so they are resolved the same way as the primary value at
-                                // 704.
+                                // file, so they are resolved the same way as the primary value
+                                // below.
                                 var absoluteBitmapPath = new Uri(projectPath, mappedValueAltBitmap);
                                 ofd.InitialDirectory = Path.GetDirectoryName(absoluteBitmapPath.LocalPath);
                                 ofd.FileName = Path.GetFileName(absoluteBitmapPath.LocalPath);
@@ -1005,7 +1005,7 @@ namespace ObleDex.Controls
             if (cBox.Tag is ElementParameter) // Element Parameter
             {
                 ElementParameter ep = (ElementParameter)cBox.Tag;
-                // Stores the position, not the item text, matching how 254 reads it back.
+                // Stores the position, not the item text, matching how AddValuePart reads it back.
                 ep.MappedValue = cBox.SelectedIndex.ToString();
             }
             else if (cBox.Tag is ComplexTypeParameter) // Complex Type Parameter
@@ -1214,7 +1214,8 @@ namespace ObleDex.Controls
 
             // Some elements accept a second variable type when project options enable it. "Current
             // State" on Button or Multiple Status may bind a bool, and "Current Value" on Process
-            // Value may bind an int. 975 offers the same extras in the dropdown.
+            // Value may bind an int. CmbVariables_DropDown offers the same extras in the
+            // dropdown.
             if (!isValid && ez != null)
             {
                 if (_project.EnableBoolMultipleState)
@@ -1347,8 +1348,8 @@ namespace ObleDex.Controls
                             return int.TryParse(value, out resultInt);
 
                         case "bool":
-                            // Accepts "1", "0" and any casing of true/false. The checkbox at 216
-                            // treats only "True" and "true" as checked.
+                            // Accepts "1", "0" and any casing of true/false. The checkbox of
+                            // AddValuePart treats only "True" and "true" as checked.
                             return value == "1" || value == "0" || value.ToLower() == "true" || value.ToLower() == "false";
 
                         case "float":

@@ -11,7 +11,7 @@ namespace ObleDex.Forms
         private IContainer components;
 
         /// <summary>
-        /// The selected paletter color from the form.
+        /// The selected palette color from the form.
         /// </summary>
         public PaletteColor PaletteColor { get; set; }
 

@@ -523,7 +523,7 @@ namespace ObleDex.Forms
         }
         // File
         /// <summary>
-        /// Handles the Click event of the mnuFileSave control.
+        /// Handles the Click event of the mnuProjectSave control.
         /// </summary>
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
@@ -541,7 +541,7 @@ namespace ObleDex.Forms
         }
 
         /// <summary>
-        /// Handles the Click event of the mnuFileClose control.
+        /// Handles the Click event of the mnuProjectClose control.
         /// </summary>
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
@@ -559,7 +559,7 @@ namespace ObleDex.Forms
 
         }
         /// <summary>
-        /// Handles the Click event of the mnuFileExport control.
+        /// Handles the Click event of the mnuProjectExport control.
         /// </summary>
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
@@ -664,7 +664,7 @@ namespace ObleDex.Forms
                         actualDisplayIsFrame = true;
                         lsvNotifications.Items.Clear();
                         AddNotification(NotificationTypeEnum.Information, "Frames are not allowed on Frames.");
-                        // Supousing the frame cannot contain another frame (Infinite recursion), this will not happen, 
+                        // Supposing the frame cannot contain another frame (Infinite recursion), this will not happen, 
                         // but in case it happens, frames won't be pasted.
                     }
                 }

@@ -361,7 +361,7 @@ namespace ObleDex.Classes.Converters
                 if (!String.IsNullOrEmpty(parameter.MappedValue)
                     && !_project.ExpressionResolver.GetExpressionAddress(parameter.MappedValue).valid)
                 {
-                    //ounfortunatelly this is very minor error at compile time and don't block top program execution, as the variable can be added at runtime.
+                    //unfortunately this is very minor error at compile time and don't block top program execution, as the variable can be added at runtime.
                     if (FormMain.Instance != null)
                         FormMain.Instance.AddNotification(element, NotificationTypeEnum.Warning, "Display {0} - Cannot determine address of: {1}", _currentDisplay.Name, parameter.MappedValue);
                     else
@@ -1308,7 +1308,7 @@ namespace ObleDex.Classes.Converters
             string displayName = _currentDisplay != null ? _currentDisplay.Name : string.Empty;
             if (!expr1.valid)
             {
-                //ounfortunatelly this is very minor error at compile time and don't block top program execution, as the variable can be added at runtime.
+                //unfortunately this is very minor error at compile time and don't block top program execution, as the variable can be added at runtime.
                 if (FormMain.Instance != null)
                     FormMain.Instance.AddNotification(element, NotificationTypeEnum.Warning, "Display {0} - Cannot determine address of: {1}", displayName, name);
                 else
