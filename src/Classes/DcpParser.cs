@@ -34,8 +34,8 @@ namespace ObleDex.Classes
         {
             XmlDocument xmlDcp = new XmlDocument();
             xmlDcp.Load(pathToDcpFile);
-            XmlNode VMNode = xmlDcp.SelectSingleNode("//TARGET/VMACH/FILE_LOC");
-            return VMNode != null ? VMNode.InnerText : null;
+            XmlNode vmNode = xmlDcp.SelectSingleNode("//TARGET/VMACH/FILE_LOC");
+            return vmNode != null ? vmNode.InnerText : null;
         }
 
         /// <summary>

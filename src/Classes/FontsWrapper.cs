@@ -19,20 +19,20 @@ namespace ObleDex.Classes
         /// <summary>
         /// Returns 0 on success and 1 when the file is missing or the native font reader fails.
         /// </summary>
-        public static int LoadFonts(string FontFilePath)
+        public static int LoadFonts(string fontFilePath)
         {
-            if (!File.Exists(FontFilePath))
+            if (!File.Exists(fontFilePath))
             {
                 if (FormMain.Instance != null)
                 {
-                    FormMain.Instance.AddNotification(NotificationTypeEnum.Error, "Font file: {0}, not found. Please configure correct font file in project settings.", FontFilePath);
+                    FormMain.Instance.AddNotification(NotificationTypeEnum.Error, "Font file: {0}, not found. Please configure correct font file in project settings.", fontFilePath);
                 }
                 return 1;
             }
 
             Fonts = new Dictionary<string, DisplayFont>();
             int nCount = 0;
-            using (BinaryReader br = new BinaryReader(File.Open(FontFilePath, FileMode.Open, FileAccess.Read)))
+            using (BinaryReader br = new BinaryReader(File.Open(fontFilePath, FileMode.Open, FileAccess.Read)))
             {
                 if (br != null)
                 {
@@ -44,17 +44,17 @@ namespace ObleDex.Classes
                     int nFont;
                     int nPos = 0;
 
-                    bool bEof = true;
+                    bool bReading = true;
                     // Each block has a header whose size counts 8 header bytes; a size of zero
                     // ends the list.
-                    while (bEof)
+                    while (bReading)
                     {
                         byte[] bArray = br.ReadBytes(Marshal.SizeOf(typeof(FONT_HEADER)));
 
                         fontHeader[nPos].dwSize = BitConverter.ToUInt32(bArray, 0);
                         fontHeader[nPos].dwID = BitConverter.ToUInt32(bArray, 4);
 
-                        if (fontHeader[nPos].dwSize == 0) { nPos--; bEof = false; break; }
+                        if (fontHeader[nPos].dwSize == 0) { nPos--; bReading = false; break; }
 
                         // The last detail record of each block is not read as a font and is
                         // skipped afterwards.
@@ -96,11 +96,11 @@ namespace ObleDex.Classes
                 }
             }
 
-            if (!ObjectsAPI.ReadFonts(FontFilePath))
+            if (!ObjectsAPI.ReadFonts(fontFilePath))
             {
                 if (FormMain.Instance != null)
                 {
-                    FormMain.Instance.AddNotification(NotificationTypeEnum.Error, "Parsing {0} failed, please try configuring another font file.", FontFilePath);
+                    FormMain.Instance.AddNotification(NotificationTypeEnum.Error, "Parsing {0} failed, please try configuring another font file.", fontFilePath);
                 }
                 return 1;
             }

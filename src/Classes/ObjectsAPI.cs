@@ -14,11 +14,11 @@ namespace ObleDex.Classes
     {
         public static Dictionary<byte, Color> PaletteByIndex = new Dictionary<byte, Color>();
 
-        public static Dictionary<Color, byte> PalleteByColor = new Dictionary<Color, byte>();
+        public static Dictionary<Color, byte> PaletteByColor = new Dictionary<Color, byte>();
 
         private static Dictionary<string, Assembly> _libraryAssemblies;
 
-        private static int i_AltLang = 0;
+        private static int _altLangIndex = 0;
 
         // What frees the unmanaged copies made for the wrapper call on this thread.
         [ThreadStatic]
@@ -40,7 +40,7 @@ namespace ObleDex.Classes
                         Color color = Color.FromArgb(i, j, k);
 
                         PaletteByIndex.Add(colorIndex, color);
-                        PalleteByColor.Add(color, colorIndex);
+                        PaletteByColor.Add(color, colorIndex);
 
                         colorIndex++;
                     }
@@ -70,7 +70,7 @@ namespace ObleDex.Classes
             }
         }
 
-        public static bool ReadFonts(string FontFilePath)
+        public static bool ReadFonts(string fontFilePath)
         {
             string libraryPath = @"PAL1131G.Objects.Praxis.Managed.dll";
 
@@ -91,7 +91,7 @@ namespace ObleDex.Classes
             var args = new List<object>();
 
 
-            object arg = FontFilePath;
+            object arg = fontFilePath;
             args.Add(arg);
 
             Type t = _libraryAssemblies[libraryPath].GetType(wrapper);
@@ -194,9 +194,9 @@ namespace ObleDex.Classes
                             // matching field on the struct type.
                             ComplexTypeField structField = parameter.ComplexType.Fields.Find(f => f.Name == field.Key.Name);
 
-                            var parameter2 = GetValueForCall(structField.Type, field.Value.Value, libraryPath);
+                            var fieldValue = GetValueForCall(structField.Type, field.Value.Value, libraryPath);
 
-                            type.GetField(structField.Field).SetValue(obj, parameter2);
+                            type.GetField(structField.Field).SetValue(obj, fieldValue);
                         }
 
                         Marshal.StructureToPtr(obj, structPointer, false);
@@ -243,22 +243,22 @@ namespace ObleDex.Classes
                         return Convert.ToByte(value);
 
                     case "font":
-                        // Relies on i_AltLang having been set by the "text" parameter processed
+                        // Relies on _altLangIndex having been set by the "text" parameter processed
                         // just before this one. It is reset to -1 afterwards, so a later font does
                         // not reuse that offset.
                         foreach (var font in FontsWrapper.Fonts)
                         {
                             if(font.Value.Name == value)
                             {
-                                if (FormMain.Instance.mnuViewAltLanguage.Checked && i_AltLang >= 0)
+                                if (FormMain.Instance.mnuViewAltLanguage.Checked && _altLangIndex >= 0)
                                 {
-                                    int index = Program._lFont[font.Value.Index] + Program._lFontOffset[i_AltLang];
-                                    i_AltLang = -1;
+                                    int index = Program._lFont[font.Value.Index] + Program._lFontOffset[_altLangIndex];
+                                    _altLangIndex = -1;
                                     return (byte)index;
                                 }
                                 else
                                 {
-                                    i_AltLang = -1;
+                                    _altLangIndex = -1;
                                     return font.Value.Index;
                                 }
                             }
@@ -270,14 +270,14 @@ namespace ObleDex.Classes
                         // _lLang, _lAltLang and _lFontOffset share indices and are always grown
                         // together. The alternate text is used only when the menu item is checked
                         // and that entry is non-empty.
-                        i_AltLang = Program._lLang.IndexOf(value);
+                        _altLangIndex = Program._lLang.IndexOf(value);
 
-                        if (FormMain.Instance.mnuViewAltLanguage.Checked && i_AltLang >= 0 && !string.IsNullOrEmpty(Program._lAltLang[i_AltLang]))
-                            return Program._lAltLang[i_AltLang];
-                        if (i_AltLang < 0)
+                        if (FormMain.Instance.mnuViewAltLanguage.Checked && _altLangIndex >= 0 && !string.IsNullOrEmpty(Program._lAltLang[_altLangIndex]))
+                            return Program._lAltLang[_altLangIndex];
+                        if (_altLangIndex < 0)
                         {
                             // A new text is registered with an empty alternate text and a zero
-                            // font offset. i_AltLang stays -1, so a following font uses its plain
+                            // font offset. _altLangIndex stays -1, so a following font uses its plain
                             // index.
                             Program._lLang.Add(value);
                             Program._lAltLang.Add("");
@@ -290,33 +290,33 @@ namespace ObleDex.Classes
                         // Uri(base, relative) replaces the last segment of the base, so images
                         // resolve against the project file's directory: "C:\p\a.cpv" + "img\x.bmp"
                         // -> "C:\p\img\x.bmp".
-                        var uri1 = new Uri(FormMain.Instance.Project.Path);
-                        int index_image = Program._lBmp.IndexOf(value);
+                        var projectUri = new Uri(FormMain.Instance.Project.Path);
+                        int imageIndex = Program._lBmp.IndexOf(value);
                         Uri uri;
                         if (FormMain.Instance.mnuViewAltLanguage.Checked)
                         {
-                            if (index_image >= 0 && !string.IsNullOrEmpty(Program._lAltBmp[index_image]))
-                                uri = new Uri(uri1, Program._lAltBmp[index_image]);
+                            if (imageIndex >= 0 && !string.IsNullOrEmpty(Program._lAltBmp[imageIndex]))
+                                uri = new Uri(projectUri, Program._lAltBmp[imageIndex]);
                             else
-                                uri = new Uri(uri1, value);
+                                uri = new Uri(projectUri, value);
                         }
                         else
-                            uri = new Uri(uri1, value);
+                            uri = new Uri(projectUri, value);
 
                         // _lBmp and _lAltBmp share indices and are grown together.
-                        if (index_image < 0)
+                        if (imageIndex < 0)
                         {
                             Program._lBmp.Add(value);
                             Program._lAltBmp.Add("");
                         }
 
-                        string sfile = uri.LocalPath.Replace("%20", " ");
+                        string imageFile = uri.LocalPath.Replace("%20", " ");
                         IntPtr ptr;
                         // An empty value or a missing file gives a 1x1 bitmap of palette index 0.
-                        if (!string.IsNullOrEmpty(value) && System.IO.File.Exists(sfile))
+                        if (!string.IsNullOrEmpty(value) && System.IO.File.Exists(imageFile))
                         {
-                            using (var i = new Bitmap(sfile))
-                                return CreateBitmapInstance(i.Width, i.Height, out ptr, i, libraryPath);
+                            using (var bitmap = new Bitmap(imageFile))
+                                return CreateBitmapInstance(bitmap.Width, bitmap.Height, out ptr, bitmap, libraryPath);
                         }
                         else
                         {
@@ -421,9 +421,9 @@ namespace ObleDex.Classes
                         {
                             colorIndex = prevIndexColor;
                         }
-                        else if (PalleteByColor.ContainsKey(color))
+                        else if (PaletteByColor.ContainsKey(color))
                         {
-                            colorIndex = PalleteByColor[color];
+                            colorIndex = PaletteByColor[color];
                         }
                         else
                         {
@@ -431,15 +431,15 @@ namespace ObleDex.Classes
                             // absolute RGB differences, and the first entry found wins a tie. For
                             // example, (30,30,30) is 90 from black but 63 from (51,51,51), so it
                             // gets index 43.
-                            int tempLoss = int.MaxValue;
-                            foreach (KeyValuePair<Color, byte> cpColor in PalleteByColor)
+                            int leastLoss = int.MaxValue;
+                            foreach (KeyValuePair<Color, byte> cpColor in PaletteByColor)
                             {
                                 int loss = Math.Abs(color.R - cpColor.Key.R)
                                                              + Math.Abs(color.G - cpColor.Key.G)
                                                              + Math.Abs(color.B - cpColor.Key.B);
-                                if (loss < tempLoss)
+                                if (loss < leastLoss)
                                 {
-                                    tempLoss = loss;
+                                    leastLoss = loss;
                                     colorIndex = cpColor.Value;
                                 }
                             }

@@ -19,19 +19,19 @@ namespace ObleDex.Classes
         private class SearchData
         {
             public Variable parentVariable;
-            public uint usAddress;
-            public uint iTotalOffset;
+            public uint baseAddress;
+            public uint totalOffset;
 
             public SearchData()
             {
                 parentVariable = null;
-                usAddress = 0;
-                iTotalOffset = 0;
+                baseAddress = 0;
+                totalOffset = 0;
             }
 
             public uint AbsoluteAddress
             {
-                get { return usAddress + iTotalOffset; }
+                get { return baseAddress + totalOffset; }
             }
 
         }
@@ -121,13 +121,13 @@ namespace ObleDex.Classes
             SearchData data = ParseExpressionTree(expression);
             if (data != null && data.parentVariable != null)
             {
-                var var = data.parentVariable as VariableArray;
-                if (var == null)
+                var array = data.parentVariable as VariableArray;
+                if (array == null)
                 {
                     return data.parentVariable.Type;
                 }
 
-                return string.IsNullOrEmpty(var.BaseType) ? var.Type : var.BaseType;
+                return string.IsNullOrEmpty(array.BaseType) ? array.Type : array.BaseType;
             }
             return string.Empty;
         }
@@ -271,7 +271,7 @@ namespace ObleDex.Classes
                                     index = index * elementCount;
 
                                     index *= typeSize;
-                                    data.iTotalOffset += (uint)index;
+                                    data.totalOffset += (uint)index;
                                 }
                                 else
                                 {
@@ -296,7 +296,7 @@ namespace ObleDex.Classes
                         return new KeyValuePair<bool, string>(false, node.FirstChildNode.Data.Tekst);
                     }
                     data.parentVariable = retVar;
-                    data.usAddress = retVar.Address;
+                    data.baseAddress = retVar.Address;
 
                     if (retVar is VariableStruct)
                     {
@@ -307,7 +307,7 @@ namespace ObleDex.Classes
                             if (member != null)
                             {
                                 data.parentVariable = member;
-                                data.iTotalOffset += member.ParentOffset;
+                                data.totalOffset += member.ParentOffset;
                                 return new KeyValuePair<bool, string>(true, node.FirstChildNode.Data.Tekst);
                             }
                         }
@@ -330,7 +330,7 @@ namespace ObleDex.Classes
                         if (member != null)
                         {
                             data.parentVariable = member;
-                            data.iTotalOffset += member.ParentOffset;
+                            data.totalOffset += member.ParentOffset;
                             return new KeyValuePair<bool, string>(true, node.LastChildNode.Data.Tekst);
                         }
                     }
@@ -342,7 +342,7 @@ namespace ObleDex.Classes
                             if (member.Name.Equals(node.LastChildNode.Data.Tekst, StringComparison.InvariantCultureIgnoreCase))
                             {
                                 data.parentVariable = member;
-                                data.iTotalOffset += member.ParentOffset;
+                                data.totalOffset += member.ParentOffset;
                                 return new KeyValuePair<bool, string>(true, node.LastChildNode.Data.Tekst);
                             }
                         }
@@ -358,7 +358,7 @@ namespace ObleDex.Classes
                 if (retVar != null)
                 {
                     data.parentVariable = retVar;
-                    data.usAddress = retVar.Address;
+                    data.baseAddress = retVar.Address;
                     return new KeyValuePair<bool, string>(true, node.Data.Tekst);
                 }
                 return new KeyValuePair<bool, string>(false, node.Data.Tekst);
@@ -410,7 +410,7 @@ namespace ObleDex.Classes
                             #endregion
 
                             index = index * typeSize;
-                            data.iTotalOffset += (uint)index;
+                            data.totalOffset += (uint)index;
                             return new KeyValuePair<bool, string>(true, node.Data.Tekst);
                         }
                         throw new Exception(string.Format("Index {0} out of bounds: [{1}..{2}]", array.Name, array.Dimensions[0].LoBound, array.Dimensions[0].UpBound));

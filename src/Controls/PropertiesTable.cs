@@ -279,9 +279,9 @@ namespace ObleDex.Controls
                         // Each comma-separated piece of the description becomes one item, and the
                         // stored value is the item's position. For example, "Off (0),On (1)" with
                         // mapped value "1" selects "On (1)".
-                        string[] StringArray = ep.Description.Split(',');
+                        string[] items = ep.Description.Split(',');
 
-                        comboBox.Items.AddRange(StringArray);
+                        comboBox.Items.AddRange(items);
                         // `int.Parse` throws on a null, empty or non-numeric value, and an index
                         // outside the item count throws too.
                         if (ep.MappedValue != null)
@@ -387,9 +387,9 @@ namespace ObleDex.Controls
                         {
                             // Alternate bitmaps are looked up by the primary path; a missing or
                             // empty entry shows the primary path.
-                            int BmpIdx = Program._lBmp.IndexOf(mappedValue);
-                            if ((BmpIdx >= 0) && !string.IsNullOrEmpty(Program._lAltBmp[BmpIdx]))
-                                str = Program._lAltBmp[BmpIdx];
+                            int bmpIndex = Program._lBmp.IndexOf(mappedValue);
+                            if ((bmpIndex >= 0) && !string.IsNullOrEmpty(Program._lAltBmp[bmpIndex]))
+                                str = Program._lAltBmp[bmpIndex];
                             else
                                 str = mappedValue;
                         }
@@ -722,7 +722,7 @@ namespace ObleDex.Controls
                     // written back.
                     if (elementParameter != null && FormMain.Instance.mnuViewAltLanguage.Checked && _AltLangIndex >= 0)
                     {
-                        byte FindFontIdx = FontsWrapper.Fonts[f.FontName].Index; //Retrieve proposed index for font name string
+                        byte proposedFontIndex = FontsWrapper.Fonts[f.FontName].Index; //Retrieve proposed index for font name string
                         byte defaultFontIndex = (byte)0;
                         // The current font comes from the mapped value if it is set, or else the
                         // default. An unknown mapped font name counts as index 0.
@@ -731,14 +731,14 @@ namespace ObleDex.Controls
                         else
                             defaultFontIndex = FontsWrapper.Fonts[elementParameter.Default].Index; //Retrieve font default value
 
-                        byte DesFontIdx = Program._lFont[defaultFontIndex]; //Retrieve original font target index based on current default font index
+                        byte targetFontIndex = Program._lFont[defaultFontIndex]; //Retrieve original font target index based on current default font index
                         // The offset for the alternate language is the proposed font index minus
                         // the index the default font maps to. For example, if the chosen font is
                         // index 12 and `_lFont` maps the current font to 9, the offset is 3. When
                         // rows are built, the font rows add it back: 9 + 3 = 12. It is stored at
                         // slot `_AltLangIndex`, the element's text found in `_lLang`.
-                        Program._lFontOffset[_AltLangIndex] = FindFontIdx - DesFontIdx; //Font offset is the difference between the proposed font index and the original font index (might be negative)
-                        txtValue.Text = FontsWrapper.fontDetails[FindFontIdx].FontName; //Save new font index
+                        Program._lFontOffset[_AltLangIndex] = proposedFontIndex - targetFontIndex; //Font offset is the difference between the proposed font index and the original font index (might be negative)
+                        txtValue.Text = FontsWrapper.fontDetails[proposedFontIndex].FontName; //Save new font index
                     }
                     else
                     {
@@ -771,10 +771,10 @@ namespace ObleDex.Controls
                     {
                         if (FormMain.Instance.mnuViewAltLanguage.Checked)
                         {
-                            int BmpIdx = Program._lBmp.IndexOf(mappedValue);
-                            if ((BmpIdx >= 0) && !string.IsNullOrEmpty(Program._lAltBmp[BmpIdx]))
+                            int bmpIndex = Program._lBmp.IndexOf(mappedValue);
+                            if ((bmpIndex >= 0) && !string.IsNullOrEmpty(Program._lAltBmp[bmpIndex]))
                             {
-                                string mappedValueAltBitmap = Program._lAltBmp[BmpIdx];
+                                string mappedValueAltBitmap = Program._lAltBmp[bmpIndex];
                                 // Alternate bitmap entries are stored relative to the project
                                 // file, so they are resolved the same way as the primary value
                                 // below.
@@ -833,9 +833,9 @@ namespace ObleDex.Controls
                     {
                         // In alternate-language mode the dialog opens with the alternate text when
                         // one exists.
-                        int LangIdx = Program._lLang.IndexOf(mappedValue);
-                        if ((LangIdx >= 0) && !string.IsNullOrEmpty(Program._lAltLang[LangIdx]))
-                            t.Value = Program._lAltLang[LangIdx];
+                        int langIndex = Program._lLang.IndexOf(mappedValue);
+                        if ((langIndex >= 0) && !string.IsNullOrEmpty(Program._lAltLang[langIndex]))
+                            t.Value = Program._lAltLang[langIndex];
                         else
                             t.Value = mappedValue;
                     }
@@ -881,10 +881,10 @@ namespace ObleDex.Controls
                     // text is empty or not listed, the edit is not stored anywhere.
                     if (!string.IsNullOrEmpty(ep.MappedValue))
                     {
-                        int LangIdx = Program._lLang.IndexOf(ep.MappedValue);
-                        if (LangIdx >= 0)
+                        int langIndex = Program._lLang.IndexOf(ep.MappedValue);
+                        if (langIndex >= 0)
                         {
-                            Program._lAltLang[LangIdx] = txtBox.Text;
+                            Program._lAltLang[langIndex] = txtBox.Text;
                             // Signals that the alternate-language table has changed.
                             Program.bAltLangUpdate = true;
                         }
@@ -936,10 +936,10 @@ namespace ObleDex.Controls
                     {
                         // Same pattern as text: an alternate image path is stored in `_lAltBmp` at
                         // the index of the primary bitmap path.
-                        int LangIdx = Program._lBmp.IndexOf(ep.MappedValue);
-                        if (LangIdx >= 0)
+                        int langIndex = Program._lBmp.IndexOf(ep.MappedValue);
+                        if (langIndex >= 0)
                         {
-                            Program._lAltBmp[LangIdx] = txtBox.Text;
+                            Program._lAltBmp[langIndex] = txtBox.Text;
                             Program.bAltLangUpdate = true;
                         }
                     }
@@ -1205,8 +1205,8 @@ namespace ObleDex.Controls
 
             bool isValid = false;
 
-            ElementParameter ez = cmbVariables.Tag as ElementParameter;
-            string parameterType = ez != null ? ez.Type : (cmbVariables.Tag as ComplexTypeParameter)?.Field.Type;
+            ElementParameter elementParameter = cmbVariables.Tag as ElementParameter;
+            string parameterType = elementParameter != null ? elementParameter.Type : (cmbVariables.Tag as ComplexTypeParameter)?.Field.Type;
             if (IsExpressionOfObleDexType(expression, parameterType))
             {
                 isValid = true;
@@ -1216,14 +1216,14 @@ namespace ObleDex.Controls
             // State" on Button or Multiple Status may bind a bool, and "Current Value" on Process
             // Value may bind an int. CmbVariables_DropDown offers the same extras in the
             // dropdown.
-            if (!isValid && ez != null)
+            if (!isValid && elementParameter != null)
             {
                 if (_project.EnableBoolMultipleState)
                     if (_element.Name.Equals("Button") || _element.Name.Equals("Multiple Status"))
-                        if (ez.Name.Equals("Current State", StringComparison.OrdinalIgnoreCase) && IsExpressionOfObleDexType(expression, "bool"))
+                        if (elementParameter.Name.Equals("Current State", StringComparison.OrdinalIgnoreCase) && IsExpressionOfObleDexType(expression, "bool"))
                             isValid = true;
                 if (_project.EnableIntProcessValue)
-                    if (_element.Name.Equals("Process Value") && ez.Name.Equals("Current Value") && IsExpressionOfObleDexType(expression, "int"))
+                    if (_element.Name.Equals("Process Value") && elementParameter.Name.Equals("Current Value") && IsExpressionOfObleDexType(expression, "int"))
                         isValid = true;
             }
 

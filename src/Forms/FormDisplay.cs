@@ -311,23 +311,23 @@ namespace ObleDex.Forms
                 // back to Default when MappedValue is empty.
                 if (this.Display.Elements[i].FunctionName == "DrawFrame")
                 {
-                    Int32 Item1 = 1;
-                    Int32 Item2 = 215;
-                    Int32 Item3 = 0;
-                    bool Item4 = false;
+                    Int32 lineWidth = 1;
+                    Int32 lineColor = 215;
+                    Int32 frameNumber = 0;
+                    bool dashed = false;
 
-                    Int32.TryParse(String.IsNullOrEmpty(this.Display.Elements[i].Parameters[1].MappedValue) ? this.Display.Elements[i].Parameters[1].Default : this.Display.Elements[i].Parameters[1].MappedValue, out Item1);
-                    Int32.TryParse(String.IsNullOrEmpty(this.Display.Elements[i].Parameters[2].MappedValue) ? this.Display.Elements[i].Parameters[2].Default : this.Display.Elements[i].Parameters[2].MappedValue, out Item2);
-                    Int32.TryParse(String.IsNullOrEmpty(this.Display.Elements[i].Parameters[3].MappedValue) ? this.Display.Elements[i].Parameters[3].Default : this.Display.Elements[i].Parameters[3].MappedValue, out Item3);
-                    Boolean.TryParse(String.IsNullOrEmpty(this.Display.Elements[i].Parameters[4].MappedValue) ? this.Display.Elements[i].Parameters[4].Default : this.Display.Elements[i].Parameters[4].MappedValue, out Item4);
+                    Int32.TryParse(String.IsNullOrEmpty(this.Display.Elements[i].Parameters[1].MappedValue) ? this.Display.Elements[i].Parameters[1].Default : this.Display.Elements[i].Parameters[1].MappedValue, out lineWidth);
+                    Int32.TryParse(String.IsNullOrEmpty(this.Display.Elements[i].Parameters[2].MappedValue) ? this.Display.Elements[i].Parameters[2].Default : this.Display.Elements[i].Parameters[2].MappedValue, out lineColor);
+                    Int32.TryParse(String.IsNullOrEmpty(this.Display.Elements[i].Parameters[3].MappedValue) ? this.Display.Elements[i].Parameters[3].Default : this.Display.Elements[i].Parameters[3].MappedValue, out frameNumber);
+                    Boolean.TryParse(String.IsNullOrEmpty(this.Display.Elements[i].Parameters[4].MappedValue) ? this.Display.Elements[i].Parameters[4].Default : this.Display.Elements[i].Parameters[4].MappedValue, out dashed);
 
-                    // Item1 is the pen width and Item2 an index into ObjectsAPI.PaletteByIndex.
+                    // lineWidth is the pen width and lineColor an index into ObjectsAPI.PaletteByIndex.
                     // The byte cast keeps only the low 8 bits, so 300 selects entry 44.
-                    Pen blue = new Pen(ObjectsAPI.PaletteByIndex[(byte)Item2], Item1);
+                    Pen linePen = new Pen(ObjectsAPI.PaletteByIndex[(byte)lineColor], lineWidth);
 
                     // A frame that shows another screen gets a black background first, so the
                     // embedded elements appear on black as on the canvas.
-                    if (Item3 > 0) 
+                    if (frameNumber > 0) 
                     { 
                         SolidBrush brush = new SolidBrush(Color.Black);
                         _graphics.FillRectangle(brush, this.Display.Elements[i].Location.X, this.Display.Elements[i].Location.Y, this.Display.Elements[i].Size.Width - 1, this.Display.Elements[i].Size.Height - 1);
@@ -337,25 +337,25 @@ namespace ObleDex.Forms
                     // A frame with a width of 0 or less is drawn dashed only while
                     // mnuViewFrameBorders is checked. This lets it still be seen and selected in
                     // the editor.
-                    if (FormMain.Instance.mnuViewFrameBorders.Checked == true && Item1 <= 0)
+                    if (FormMain.Instance.mnuViewFrameBorders.Checked == true && lineWidth <= 0)
                     {
-                        blue.DashStyle = DashStyle.Dash;
+                        linePen.DashStyle = DashStyle.Dash;
                         // The size is reduced by 1 because DrawRectangle covers width + 1 pixels,
                         // so a 10-pixel element is outlined within its own 10 pixels.
-                        _graphics.DrawRectangle(blue, this.Display.Elements[i].Location.X, this.Display.Elements[i].Location.Y, this.Display.Elements[i].Size.Width - 1, this.Display.Elements[i].Size.Height - 1);
+                        _graphics.DrawRectangle(linePen, this.Display.Elements[i].Location.X, this.Display.Elements[i].Location.Y, this.Display.Elements[i].Size.Width - 1, this.Display.Elements[i].Size.Height - 1);
                     }
-                    else if (Item1 > 0)
+                    else if (lineWidth > 0)
                     {
-                        _graphics.DrawRectangle(blue, this.Display.Elements[i].Location.X, this.Display.Elements[i].Location.Y, this.Display.Elements[i].Size.Width - 1, this.Display.Elements[i].Size.Height - 1);
+                        _graphics.DrawRectangle(linePen, this.Display.Elements[i].Location.X, this.Display.Elements[i].Location.Y, this.Display.Elements[i].Size.Width - 1, this.Display.Elements[i].Size.Height - 1);
                     }
-                    blue.Dispose();
+                    linePen.Dispose();
 
-                    // Item3 is a 1-based position among the nodes under framesTreeNode. A value of
+                    // frameNumber is a 1-based position among the nodes under framesTreeNode. A value of
                     // 0, or one past the last node, shows nothing. The embedded elements are drawn
                     // offset by this frame's location.
-                    if (Item3 > 0 && Item3 <= MainWindow.framesTreeNode.Nodes.Count)
+                    if (frameNumber > 0 && frameNumber <= MainWindow.framesTreeNode.Nodes.Count)
                     {
-                        (MainWindow.framesTreeNode.Nodes[Item3 - 1].Tag as Display).Elements.ForEach(e => { e.DrawFrameElements(_graphics, this.Display.Elements[i].Location.X, this.Display.Elements[i].Location.Y); });
+                        (MainWindow.framesTreeNode.Nodes[frameNumber - 1].Tag as Display).Elements.ForEach(e => { e.DrawFrameElements(_graphics, this.Display.Elements[i].Location.X, this.Display.Elements[i].Location.Y); });
                     }
 
                     if (this.Display.Elements[i].IsSelected == true)
@@ -1210,9 +1210,9 @@ namespace ObleDex.Forms
         /// </summary>
         public void PnlDrawing_KeyDown(object sender, PreviewKeyDownEventArgs e)
         {
-            KeyEventArgs e2 = new KeyEventArgs(e.KeyData);
+            KeyEventArgs keyEventArgs = new KeyEventArgs(e.KeyData);
 
-            FormDisplay_KeyDown(sender, e2);
+            FormDisplay_KeyDown(sender, keyEventArgs);
 
             if ((((e.KeyData == Keys.Left)) ||
                 ((e.KeyData == Keys.Up)) ||
@@ -1290,9 +1290,9 @@ namespace ObleDex.Forms
                 {
                     bool isOneSelected = false;
 
-                    foreach (Element e10 in this.Display.GetSelectedElements())
+                    foreach (Element selectedElement in this.Display.GetSelectedElements())
                     {
-                        if (e10 == element && element != null)
+                        if (selectedElement == element && element != null)
                         {
                             isOneSelected = true;
                         }
@@ -1470,7 +1470,7 @@ namespace ObleDex.Forms
                 this.cmnuElementMoveTop,
                 this.cmnuElementMoveBottom
             });
-            this.cmnuElement.Name = "contextMenuStrip1";
+            this.cmnuElement.Name = "cmnuElement";
             this.cmnuElement.ShowImageMargin = false;
             resources.ApplyResources(this.cmnuElement, "cmnuElement");
 

@@ -221,7 +221,7 @@ namespace ObleDex.Forms
 
         #region Form events 
 
-        private static Mutex mut;
+        private static Mutex projectMutex;
         /// <summary>
         /// Handles the Load event of the FormMain control.
         /// </summary>
@@ -251,13 +251,13 @@ namespace ObleDex.Forms
             string projectName = Path.GetFileNameWithoutExtension(pFileInfo.Name);
             string projectFile = Path.Combine(pFileInfo.DirectoryName, projectName + "-visualization.xml");
 
-            bool CreatedNew;
+            bool createdNew;
             // The mutex is named after the project file name, not the full path, and is held for
             // the life of the process. A second instance opening a file with the same name sees
-            // CreatedNew false and exits. Two projects with the same file name in different
+            // createdNew false and exits. Two projects with the same file name in different
             // folders also block each other.
-            mut = new Mutex(true, pFileInfo.Name, out CreatedNew);
-            if (!CreatedNew)
+            projectMutex = new Mutex(true, pFileInfo.Name, out createdNew);
+            if (!createdNew)
             {
                 MessageBox.Show(String.Format("Project file '{0}' already opened by another process.{1} \r\nPAL1131G will be automatically closed.", projectFile, Environment.NewLine), "PAL1131G", MessageBoxButtons.OK);
                 Application.Exit();
@@ -658,8 +658,8 @@ namespace ObleDex.Forms
                 // Frame cannot be represented inside itself, Infinite recursion will happen
                 foreach (TreeNode f in framesTreeNode.Nodes)
                 {
-                    Display fframe = f.Tag as Display;
-                    if (frm.Display.Name == fframe.Name && frm.Display.Size == fframe.Size)
+                    Display frame = f.Tag as Display;
+                    if (frm.Display.Name == frame.Name && frm.Display.Size == frame.Size)
                     {
                         actualDisplayIsFrame = true;
                         lsvNotifications.Items.Clear();
@@ -1245,9 +1245,9 @@ namespace ObleDex.Forms
             frm.ShowDialog(this);
 
             // Frame labels are 1-based, so the node index is shifted by one.
-            int popo = treProject.SelectedNode.Index + 1;
+            int frameNumber = treProject.SelectedNode.Index + 1;
 
-            string siblingName = popo + "-" + frame.Name + " (" + frame.Size.Width.ToString() + "x" + frame.Size.Height.ToString() + ")";
+            string siblingName = frameNumber + "-" + frame.Name + " (" + frame.Size.Width.ToString() + "x" + frame.Size.Height.ToString() + ")";
 
             this.treProject.SelectedNode.Text = siblingName;
         }

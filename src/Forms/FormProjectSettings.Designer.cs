@@ -21,7 +21,7 @@ namespace ObleDex.Forms
             this.lblFontFile = new System.Windows.Forms.Label();
             this.tbFontFile = new System.Windows.Forms.TextBox();
             this.bFontFile = new System.Windows.Forms.Button();
-            this.label2 = new System.Windows.Forms.Label();
+            this.lblOptions = new System.Windows.Forms.Label();
             this.cbEnableRangeClamping = new System.Windows.Forms.CheckBox();
             this.cbEnableBoolMultipleState = new System.Windows.Forms.CheckBox();
             this.cbEnableIntProcessValue = new System.Windows.Forms.CheckBox();
@@ -56,10 +56,10 @@ namespace ObleDex.Forms
             this.bFontFile.UseVisualStyleBackColor = true;
             this.bFontFile.Click += new System.EventHandler(this.bFontFile_Click);
             // 
-            // label2
+            // lblOptions
             // 
-            resources.ApplyResources(this.label2, "label2");
-            this.label2.Name = "label2";
+            resources.ApplyResources(this.lblOptions, "lblOptions");
+            this.lblOptions.Name = "lblOptions";
             // 
             // cbEnableRangeClamping
             // 
@@ -89,7 +89,7 @@ namespace ObleDex.Forms
             this.Controls.Add(this.cbEnableIntProcessValue);
             this.Controls.Add(this.cbEnableBoolMultipleState);
             this.Controls.Add(this.cbEnableRangeClamping);
-            this.Controls.Add(this.label2);
+            this.Controls.Add(this.lblOptions);
             this.Controls.Add(this.bFontFile);
             this.Controls.Add(this.tbFontFile);
             this.Controls.Add(this.lblFontFile);
@@ -110,7 +110,7 @@ namespace ObleDex.Forms
         private System.Windows.Forms.Label lblFontFile;
         private System.Windows.Forms.TextBox tbFontFile;
         private System.Windows.Forms.Button bFontFile;
-        private System.Windows.Forms.Label label2;
+        private System.Windows.Forms.Label lblOptions;
         private System.Windows.Forms.CheckBox cbEnableRangeClamping;
         private System.Windows.Forms.CheckBox cbEnableBoolMultipleState;
         private System.Windows.Forms.CheckBox cbEnableIntProcessValue;

@@ -51,18 +51,18 @@ namespace ObleDex.Forms
             OpenFileDialog openFileDialog = new OpenFileDialog();
 
             // try open directory of font file
-            Uri projectDirectory = new Uri(FormMain.Instance.Project.Path);
+            Uri projectPath = new Uri(FormMain.Instance.Project.Path);
             // Fallback folder resolved three levels above the project path, used only when no font
             // file is set.
-            Uri resourceDirectory = new Uri(projectDirectory, @"..\..\..\Firmware\");
+            Uri resourceDirectory = new Uri(projectPath, @"..\..\..\Firmware\");
             if(!String.IsNullOrEmpty(_project.FontFile))
             {
                 // A relative font path resolves against the project path; an absolute one replaces
                 // it.
-                Uri fontDirectory = new Uri(projectDirectory, _project.FontFile.ToString());
+                Uri fontPath = new Uri(projectPath, _project.FontFile.ToString());
 
-                openFileDialog.InitialDirectory = System.IO.Path.GetDirectoryName(fontDirectory.LocalPath); ;
-                openFileDialog.FileName = System.IO.Path.GetFileName(fontDirectory.LocalPath);
+                openFileDialog.InitialDirectory = System.IO.Path.GetDirectoryName(fontPath.LocalPath); ;
+                openFileDialog.FileName = System.IO.Path.GetFileName(fontPath.LocalPath);
             }
             else
             {
@@ -72,13 +72,13 @@ namespace ObleDex.Forms
 
             if(openFileDialog.ShowDialog(this) == DialogResult.OK)
             {
-                Uri appUri = new Uri(FormMain.Instance.Project.Path);
+                Uri projectUri = new Uri(FormMain.Instance.Project.Path);
                 Uri fileUri = new Uri(openFileDialog.FileName);
                 // A relative path is built only when both paths are of the same kind; mixing UNC
                 // and local paths keeps the absolute local path.
-                if(appUri.IsUnc == fileUri.IsUnc)
+                if(projectUri.IsUnc == fileUri.IsUnc)
                 {
-                    string path = appUri.MakeRelativeUri(fileUri).ToString();
+                    string path = projectUri.MakeRelativeUri(fileUri).ToString();
                     // MakeRelativeUri escapes characters such as spaces as %20; unescaping turns
                     // them back into plain text.
                     path = Uri.UnescapeDataString(path);
@@ -98,17 +98,17 @@ namespace ObleDex.Forms
 
             // Runs even when the file dialog is cancelled, so the currently stored font file is
             // reloaded.
-            Uri fileDirectory = new Uri(projectDirectory, _project.FontFile);
+            Uri fontFullPath = new Uri(projectPath, _project.FontFile);
 
-            if(!fileDirectory.IsUnc)
+            if(!fontFullPath.IsUnc)
             {
-                FontsWrapper.LoadFonts(fileDirectory.LocalPath);
+                FontsWrapper.LoadFonts(fontFullPath.LocalPath);
             }
             else
             {
                 // UNC paths are passed through GetFullPath before loading; local paths are loaded
                 // as they are.
-                FontsWrapper.LoadFonts(System.IO.Path.GetFullPath(fileDirectory.LocalPath));
+                FontsWrapper.LoadFonts(System.IO.Path.GetFullPath(fontFullPath.LocalPath));
             }
         }
 

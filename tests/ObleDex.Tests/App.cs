@@ -83,7 +83,7 @@ namespace ObleDex.Tests
         /// </summary>
         public static void ReleaseProject()
         {
-            FieldInfo field = typeof(FormMain).GetField("mut", BindingFlags.Static | BindingFlags.NonPublic);
+            FieldInfo field = typeof(FormMain).GetField("projectMutex", BindingFlags.Static | BindingFlags.NonPublic);
             var mutex = (System.Threading.Mutex)field.GetValue(null);
             if (mutex != null)
             {

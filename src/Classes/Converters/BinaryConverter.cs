@@ -65,12 +65,12 @@ namespace ObleDex.Classes.Converters
             parserArg = parser.GetDefaultParserArgumentsInstance();
             parser.RegisterElementaryTypes(parserArg.GlobalRoot, parserArg.Errors);
 
-            string spec_filename;
-            string spec_fileexists;
+            string vmSpecification;
+            string errorMessage;
 
-            spec_filename = DcpParser.GetVMSpecification(dcpFile);
-            if (!parser.LoadInitialDataEx2(spec_filename, parserArg, "2.5", out spec_fileexists))
-                throw new Exception(string.Format("VM specification file cannot be found: {0}", spec_filename));
+            vmSpecification = DcpParser.GetVMSpecification(dcpFile);
+            if (!parser.LoadInitialDataEx2(vmSpecification, parserArg, "2.5", out errorMessage))
+                throw new Exception(string.Format("VM specification file cannot be found: {0}", vmSpecification));
 
 
 
@@ -786,19 +786,19 @@ namespace ObleDex.Classes.Converters
                             {
                                 b = lastByte;
                             }
-                            else if (ObjectsAPI.PalleteByColor.ContainsKey(pixel))
+                            else if (ObjectsAPI.PaletteByColor.ContainsKey(pixel))
                             {
-                                b = ObjectsAPI.PalleteByColor[pixel];
+                                b = ObjectsAPI.PaletteByColor[pixel];
                             }
                             else
                             {
-                                ////Find closest pallete color
+                                ////Find closest palette color
                                 int mindif = int.MaxValue;
 
                                 // The nearest colour is chosen by the sum of absolute R, G and B
                                 // differences, and on a tie the first palette entry wins. Alpha is
                                 // ignored.
-                                foreach (var p in ObjectsAPI.PalleteByColor)
+                                foreach (var p in ObjectsAPI.PaletteByColor)
                                 {
                                     int dif = Math.Abs(pixel.R - p.Key.R) + Math.Abs(pixel.G - p.Key.G) + Math.Abs(pixel.B - p.Key.B);
                                     if (dif < mindif)
@@ -934,22 +934,22 @@ namespace ObleDex.Classes.Converters
                     }
 
 
-                    var storedTextAdd = new StoredTexts();
-                    storedTextAdd.Text = value;
-                    storedTextAdd.OffSet = memIndex;
-                    storedTextAdd.Size = (_textMemory.Count - memIndex);
-                    storedTextAdd.Index = textIndex;
+                    var newStoredText = new StoredTexts();
+                    newStoredText.Text = value;
+                    newStoredText.OffSet = memIndex;
+                    newStoredText.Size = (_textMemory.Count - memIndex);
+                    newStoredText.Index = textIndex;
                     // Without the alternate language, row stays 0, so the font-offset lookup is
                     // gated on that flag rather than on the row.
                     if (row >= 0 && _project.AltLanguageEnabled)
                     {
-                        storedTextAdd.FontOffset = Program._lFontOffset[row];
+                        newStoredText.FontOffset = Program._lFontOffset[row];
                     }
                     else
                     {
-                        storedTextAdd.FontOffset = 0;
+                        newStoredText.FontOffset = 0;
                     }
-                    _storedTexts.Add(storedTextAdd);
+                    _storedTexts.Add(newStoredText);
 
                     //AltLanguage enabled?
                     if (_project.AltLanguageEnabled)
@@ -968,8 +968,8 @@ namespace ObleDex.Classes.Converters
 
                         if (!String.IsNullOrEmpty(activeValue))
                         {
-                            var stringValuealt = Encoding.Unicode.GetBytes(activeValue);
-                            _AltTextMemory.AddRange(stringValuealt);
+                            var altStringValue = Encoding.Unicode.GetBytes(activeValue);
+                            _AltTextMemory.AddRange(altStringValue);
                             for (int i = 0; i < charCount - activeValue.Length; i++)
                             {
                                 _AltTextMemory.Add(0x00);
@@ -1067,16 +1067,16 @@ namespace ObleDex.Classes.Converters
                                     {
                                         b = lastByte;
                                     }
-                                    else if (ObjectsAPI.PalleteByColor.ContainsKey(pixel))
+                                    else if (ObjectsAPI.PaletteByColor.ContainsKey(pixel))
                                     {
-                                        b = ObjectsAPI.PalleteByColor[pixel];
+                                        b = ObjectsAPI.PaletteByColor[pixel];
                                     }
                                     else
                                     {
-                                        ////Find closest pallete color
+                                        ////Find closest palette color
                                         int mindif = int.MaxValue;
 
-                                        foreach (var p in ObjectsAPI.PalleteByColor)
+                                        foreach (var p in ObjectsAPI.PaletteByColor)
                                         {
                                             int dif = Math.Abs(pixel.R - p.Key.R) + Math.Abs(pixel.G - p.Key.G) + Math.Abs(pixel.B - p.Key.B);
                                             if (dif < mindif)
@@ -1118,12 +1118,12 @@ namespace ObleDex.Classes.Converters
 
                         // The entry is recorded before the alternate image is handled, so a repeat
                         // use of this path is served from the primary memory alone.
-                        StoredImages storedImage2 = new StoredImages();
-                        storedImage2.File = value;
-                        storedImage2.OffSet = memIndex;
-                        storedImage2.Size = (_imageMemory.Count - memIndex);
-                        storedImage2.Index = imageIndex;
-                        _storedImages.Add(storedImage2);
+                        StoredImages newStoredImage = new StoredImages();
+                        newStoredImage.File = value;
+                        newStoredImage.OffSet = memIndex;
+                        newStoredImage.Size = (_imageMemory.Count - memIndex);
+                        newStoredImage.Index = imageIndex;
+                        _storedImages.Add(newStoredImage);
 
                         //AltLanguage enabled?
                         if (_project.AltLanguageEnabled)
@@ -1176,16 +1176,16 @@ namespace ObleDex.Classes.Converters
                                         {
                                             b = lastByte;
                                         }
-                                        else if (ObjectsAPI.PalleteByColor.ContainsKey(pixel))
+                                        else if (ObjectsAPI.PaletteByColor.ContainsKey(pixel))
                                         {
-                                            b = ObjectsAPI.PalleteByColor[pixel];
+                                            b = ObjectsAPI.PaletteByColor[pixel];
                                         }
                                         else
                                         {
-                                            ////Find closest pallete color
+                                            ////Find closest palette color
                                             int mindif = int.MaxValue;
 
-                                            foreach (var p in ObjectsAPI.PalleteByColor)
+                                            foreach (var p in ObjectsAPI.PaletteByColor)
                                             {
                                                 int dif = Math.Abs(pixel.R - p.Key.R) + Math.Abs(pixel.G - p.Key.G) + Math.Abs(pixel.B - p.Key.B);
                                                 if (dif < mindif)
@@ -1304,9 +1304,9 @@ namespace ObleDex.Classes.Converters
                 //only for parameter types with no required variable case
                 return (new byte[] {0xFF, 0xFF, 0xFF});
             }
-            var expr1 = _project.ExpressionResolver.GetExpressionAddress(name);
+            var address = _project.ExpressionResolver.GetExpressionAddress(name);
             string displayName = _currentDisplay != null ? _currentDisplay.Name : string.Empty;
-            if (!expr1.valid)
+            if (!address.valid)
             {
                 //unfortunately this is very minor error at compile time and don't block top program execution, as the variable can be added at runtime.
                 if (FormMain.Instance != null)
@@ -1323,7 +1323,7 @@ namespace ObleDex.Classes.Converters
                 List<byte> data = new List<byte> {0x00};
 
                 // Only the low 16 bits of the address are stored.
-                data.AddRange(GetBytes((ushort) expr1.addr));
+                data.AddRange(GetBytes((ushort) address.addr));
 
                 return (data.ToArray());
             }
@@ -1345,7 +1345,7 @@ namespace ObleDex.Classes.Converters
             if (String.IsNullOrEmpty(expression) || String.IsNullOrEmpty(obledexType))
                 return false;
 
-            var PlcVarType = _project.ExpressionResolver.GetExpressionType(expression);
+            var plcVarType = _project.ExpressionResolver.GetExpressionType(expression);
             // Each key is a ObleDex parameter type, and its list holds the PLC types that may be
             // mapped to it without a cast. Matching ignores case.
             Dictionary<string, List<string>> matches = new Dictionary<string, List<string>>();
@@ -1360,12 +1360,12 @@ namespace ObleDex.Classes.Converters
 
             obledexType = obledexType.ToLower();
 
-            if (matches.ContainsKey(obledexType) && matches[obledexType].Contains(PlcVarType.ToLower()))
+            if (matches.ContainsKey(obledexType) && matches[obledexType].Contains(plcVarType.ToLower()))
             {
                 return true;
             }
             // The "?STRING?" prefix check is case-sensitive, unlike the table lookup.
-            if (obledexType.Equals("text") && PlcVarType.StartsWith("?STRING?"))
+            if (obledexType.Equals("text") && plcVarType.StartsWith("?STRING?"))
             {
                 return true;
             }
@@ -1378,7 +1378,7 @@ namespace ObleDex.Classes.Converters
         /// option-enabled overrides makes it true, and these mirror the overrides in
         /// ConvertParameter.
         /// </summary>
-        public static bool ValidateVariable(Element _element, ElementParameter parameter)
+        public static bool ValidateVariable(Element element, ElementParameter parameter)
         {
             if (parameter == null || String.IsNullOrEmpty(parameter.MappedVariable))
                 return false;
@@ -1397,7 +1397,7 @@ namespace ObleDex.Classes.Converters
                 {
                     // Unlike ConvertParameter, these element and parameter name comparisons are
                     // case-sensitive.
-                    if (_element.Name.Equals("Button") || _element.Name.Equals("Multiple Status"))
+                    if (element.Name.Equals("Button") || element.Name.Equals("Multiple Status"))
                     {
                         if (parameter.Name.Equals("Current State",
                                 StringComparison.OrdinalIgnoreCase) &&
@@ -1411,7 +1411,7 @@ namespace ObleDex.Classes.Converters
                 //special mapping check for process value element
                 if (_project.EnableIntProcessValue)
                 {
-                    if (_element.Name.Equals("Process Value") &&
+                    if (element.Name.Equals("Process Value") &&
                         parameter.Name.Equals("Current Value") &&
                         IsExpressionOfObleDexType(parameter.MappedVariable, "int"))
                     {

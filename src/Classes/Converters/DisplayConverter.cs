@@ -236,10 +236,10 @@ namespace ObleDex.Classes.Converters
                 // Rewind before reading what was written.
                 ms.Position = 0;
 
-                using (StreamReader reader1 = new StreamReader(ms))
+                using (StreamReader reader = new StreamReader(ms))
                 {
                     XmlDocument document = new XmlDocument();
-                    document.LoadXml(reader1.ReadToEnd());
+                    document.LoadXml(reader.ReadToEnd());
                     result = document.DocumentElement;
                 }
             }

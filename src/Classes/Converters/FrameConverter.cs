@@ -246,10 +246,10 @@ namespace ObleDex.Classes.Converters
                 // Rewind so the reader starts from the beginning of what was just written.
                 ms.Position = 0;
 
-                using (StreamReader reader1 = new StreamReader(ms))
+                using (StreamReader reader = new StreamReader(ms))
                 {
                     XmlDocument document = new XmlDocument();
-                    document.LoadXml(reader1.ReadToEnd());
+                    document.LoadXml(reader.ReadToEnd());
                     result = document.DocumentElement;
                 }
             }

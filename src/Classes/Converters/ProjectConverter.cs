@@ -85,14 +85,14 @@ namespace ObleDex.Classes.Converters
             // **************************************************************************
             // Limit Processing
             // **************************************************************************
-            var xn = projectNode.Attributes["EnableLimitProcessing"];
-            if (xn != null && !string.IsNullOrEmpty(xn.Value))
+            var attribute = projectNode.Attributes["EnableLimitProcessing"];
+            if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
             {
-                if (int.TryParse(xn.Value, out var tmpnb))
+                if (int.TryParse(attribute.Value, out var number))
                 {
                     // Any non-zero integer counts as enabled, e.g. "2" gives true; non-numeric
                     // text gives false.
-                    project.EnableLimitProcessing = (tmpnb == 0) ? false : true;
+                    project.EnableLimitProcessing = (number == 0) ? false : true;
                 }
                 else
                 {
@@ -103,13 +103,13 @@ namespace ObleDex.Classes.Converters
             // **************************************************************************
             // AddInBoolMultipleState
             // **************************************************************************
-            xn = projectNode.Attributes["EnableBoolMultipleState"];
-            if (xn != null && !string.IsNullOrEmpty(xn.Value))
+            attribute = projectNode.Attributes["EnableBoolMultipleState"];
+            if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
             {
-                var value = xn.Value;
-                if (int.TryParse(value, out var tmpnb))
+                var value = attribute.Value;
+                if (int.TryParse(value, out var number))
                 {
-                    project.EnableBoolMultipleState = (tmpnb == 0) ? false : true;
+                    project.EnableBoolMultipleState = (number == 0) ? false : true;
                 }
                 else
                 {
@@ -121,14 +121,14 @@ namespace ObleDex.Classes.Converters
             // **************************************************************************
             // AddInIntProcessValue
             // **************************************************************************
-            xn = projectNode.Attributes["EnableIntProcessValue"];
-            if (xn != null && !string.IsNullOrEmpty(xn.Value))
+            attribute = projectNode.Attributes["EnableIntProcessValue"];
+            if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
             {
 
-                var value = xn.Value;
-                if (int.TryParse(value, out var tmpnb))
+                var value = attribute.Value;
+                if (int.TryParse(value, out var number))
                 {
-                    project.EnableIntProcessValue = (tmpnb == 0) ? false : true;
+                    project.EnableIntProcessValue = (number == 0) ? false : true;
                 }
                 else
                 {
@@ -142,11 +142,11 @@ namespace ObleDex.Classes.Converters
             // **************************************************************************
             // External Font 
             // **************************************************************************
-            xn = projectNode.Attributes["FontFilePath"];
+            attribute = projectNode.Attributes["FontFilePath"];
             // A missing or empty font path falls back to a fixed relative firmware path.
-            if (xn != null && !string.IsNullOrEmpty(xn.Value))
+            if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
             {
-                project.FontFile = xn.Value;
+                project.FontFile = attribute.Value;
             }
             else
             {
@@ -159,22 +159,22 @@ namespace ObleDex.Classes.Converters
             // **************************************************************************
             // Extra options
             // **************************************************************************
-            var xOptions = projectNode.SelectSingleNode("Options/Alt-Language");
-            if (xOptions != null)
+            var altLanguageNode = projectNode.SelectSingleNode("Options/Alt-Language");
+            if (altLanguageNode != null)
             {
                 // Unlike the other optional attributes, Path and Enabled are read directly, so an
                 // Alt-Language node missing either throws.
-                project.AltLanguagePath = xOptions.Attributes["Path"].Value;
+                project.AltLanguagePath = altLanguageNode.Attributes["Path"].Value;
 
                 if (string.IsNullOrEmpty(project.AltLanguagePath))
                 {
                     project.AltLanguagePath = "../../TFT/AltLanguage.xls";
                 }
 
-                var value = xOptions.Attributes["Enabled"].Value;
-                if (int.TryParse(value, out var tmpnb))
+                var value = altLanguageNode.Attributes["Enabled"].Value;
+                if (int.TryParse(value, out var number))
                 {
-                    project.AltLanguageEnabled = (tmpnb == 0) ? false : true;
+                    project.AltLanguageEnabled = (number == 0) ? false : true;
                 }
                 else
                 {
@@ -270,13 +270,13 @@ namespace ObleDex.Classes.Converters
         /// An absent or empty attribute yields the default; any other text must be "true"/"false"
         /// in any case or bool.Parse throws.
         /// </summary>
-        public static bool GetBooleanAttributeValueIfExists(XmlNode node, string attributeName, bool bDefault = false)
+        public static bool GetBooleanAttributeValueIfExists(XmlNode node, string attributeName, bool defaultValue = false)
         {
-            var strTmp = GetAttributeValueIfExists(node, attributeName);
-            if (strTmp == string.Empty)
-                return bDefault;
+            var value = GetAttributeValueIfExists(node, attributeName);
+            if (value == string.Empty)
+                return defaultValue;
 
-            return bool.Parse(strTmp);
+            return bool.Parse(value);
         }
         #endregion
 
