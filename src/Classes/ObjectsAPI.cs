@@ -83,22 +83,10 @@ namespace ObleDex.Classes
             // "PAL1131G.Objects.Praxis.Managed.Wrapper". A path without ".dll" makes Remove(-1)
             // throw.
             string wrapper = libraryPath.Remove(libraryPath.LastIndexOf(".dll")) + ".Wrapper";
-            var library = _libraryAssemblies[libraryPath].GetType(wrapper);
-            var element = new Element();
-            element.FunctionName = "ReadFonts";
-
-            var parameters = library.GetMethod(element.FunctionName).GetParameters();
-            var args = new List<object>();
-
-
-            object arg = fontFilePath;
-            args.Add(arg);
-
-            Type t = _libraryAssemblies[libraryPath].GetType(wrapper);
-            var constructInfo = t.GetConstructor(Type.EmptyTypes);
-            var methInfo = t.GetMethod("ReadFonts");
+            Type wrapperType = _libraryAssemblies[libraryPath].GetType(wrapper);
+            var methInfo = wrapperType.GetMethod("ReadFonts");
             // Gives true only when the wrapper returns 1.
-            return (int)methInfo.Invoke(methInfo, args.ToArray()) == 1;
+            return (int)methInfo.Invoke(null, new object[] { fontFilePath }) == 1;
         }
 
         /// <summary>
@@ -180,7 +168,7 @@ namespace ObleDex.Classes
                     Array arrayData = Array.CreateInstance(type, parameter.MappedComplexType.Count);
 
                     IntPtr pArray = Marshal.AllocHGlobal(Marshal.SizeOf(type) * arrayData.Length);
-                    IntPtr structPointer = new IntPtr(pArray.ToInt64());
+                    IntPtr structPointer = pArray;
 
                     int i = 0;
 
@@ -469,7 +457,7 @@ namespace ObleDex.Classes
             int dataLength = Marshal.SizeOf(typeof(byte)) * pixelsCount;
             pPixels = Marshal.AllocHGlobal(dataLength);
 
-            IntPtr pixelsPointer = new IntPtr(pPixels.ToInt64());
+            IntPtr pixelsPointer = pPixels;
             
             for (int i = 0; i < pixelsCount; i++)
 			{

@@ -22,7 +22,7 @@ namespace ObleDex.Classes
             }
             // Setting Path rebuilds ExpressionResolver from DCPPath and replaces GlobalVariables;
             // without a DCP file there is no resolver and the variable list stays as it is.
-            // DCPPath reads Name, so Name must be set first; a null Path makes FileInfo throw.
+            // DCPPath reads Name, so Name must be set first; a null Path makes DCPPath throw.
             set
             {
                 _path = value;
@@ -89,9 +89,8 @@ namespace ObleDex.Classes
         public string DCPPath
         {
             get {
-                var f = new FileInfo(this.Path);
-                var format = System.IO.Path.ChangeExtension(this.Name,"dcp");
-                return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(this.Path), format);
+                var dcpFileName = System.IO.Path.ChangeExtension(this.Name,"dcp");
+                return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(this.Path), dcpFileName);
              }
         }
 

@@ -472,13 +472,11 @@ namespace ObleDex.Controls
                         Height = 20
                     };
                     firstComboBox.Sorted = true;
-                    int numBoundPorts = 0;
                     // The "var" value box lists bool variables but allows free typing, which is
                     // checked by `ValidateVariable`.
                     firstComboBox.Items.AddRange(GetMatchingVariableNames("bool"));
 
-                    firstComboBox.DropDownWidth = numBoundPorts +
-                        SystemInformation.VerticalScrollBarWidth;
+                    firstComboBox.DropDownWidth = SystemInformation.VerticalScrollBarWidth;
 
                     firstComboBox.TextChanged += ComboboxVariables_TextChanged;
                     firstComboBox.SelectedIndexChanged += ComboboxVariables_SelectedIndexChanged;
@@ -723,7 +721,7 @@ namespace ObleDex.Controls
                     if (elementParameter != null && FormMain.Instance.mnuViewAltLanguage.Checked && _AltLangIndex >= 0)
                     {
                         byte proposedFontIndex = FontsWrapper.Fonts[f.FontName].Index; //Retrieve proposed index for font name string
-                        byte defaultFontIndex = (byte)0;
+                        byte defaultFontIndex = 0;
                         // The current font comes from the mapped value if it is set, or else the
                         // default. An unknown mapped font name counts as index 0.
                         if (elementParameter.MappedValue != null)

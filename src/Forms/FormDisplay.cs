@@ -149,9 +149,6 @@ namespace ObleDex.Forms
             this.Display = display;
             this.Text = display.Name;
 
-            int borderWidth = SystemInformation.FrameBorderSize.Width;
-            int titleHeight = SystemInformation.CaptionHeight;
-
             // The panel starts at the display's native size, and Paint later resizes it for the
             // zoom.
             this.pnlDrawing.Size = display.Size;
@@ -583,7 +580,7 @@ namespace ObleDex.Forms
                                     // 0.04 of DefaultSizeRatio. Example: with a default of 2.0,
                                     // 100x50 passes, but 100x52 gives 1.92, off by 0.08, and is
                                     // ignored. The element keeps its last accepted size.
-                                    float ratio = (float)newWidth / (float)newHeight;
+                                    float ratio = (float)newWidth / newHeight;
 
                                     if (_elementBeingResized.KeepScalingRatio == false || Math.Abs(ratio - _elementBeingResized.DefaultSizeRatio) < 0.04)
                                     {
@@ -1350,7 +1347,7 @@ namespace ObleDex.Forms
         {
             if (this.mousePressed)
             {
-                return (DateTime.Now - this.mousePressedTime).Ticks / 10000;
+                return (DateTime.Now - this.mousePressedTime).Ticks / TimeSpan.TicksPerMillisecond;
             }
 
             return 0;

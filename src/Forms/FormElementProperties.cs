@@ -51,9 +51,9 @@ namespace ObleDex.Forms
             InitializeComponent();
 
             if (FormMain.Instance.mnuViewAltLanguage.Checked)
-                Text = element.Name.ToString() + " - Object Parameters - Alternative Language";
+                Text = element.Name + " - Object Parameters - Alternative Language";
             else
-                Text = element.Name.ToString() + " - Object Parameters";
+                Text = element.Name + " - Object Parameters";
 
             _element = element;
             // The owner is either a FormDisplay or a FormMain. With a FormMain, _form stays null.

@@ -1488,18 +1488,9 @@ namespace ObleDex.Forms
         }
         private void FormMain_MouseDown(object sender, MouseEventArgs e)
         {
-            if (this.ActiveMdiChild != null && !(this.ActiveMdiChild.Focused))
-            {
-                Control ctrl = this.ActiveMdiChild.ActiveControl;
-            }
         }
         private void FormMain_MouseScroll(object sender, ScrollEventArgs e)
         {
-            if (this.ActiveMdiChild != null && this.ActiveMdiChild.Focused)
-            {
-                FormDisplay childWindow = (FormDisplay)this.ActiveMdiChild;
-                return;
-            }
         }
 
         /// <summary>
@@ -1544,20 +1535,7 @@ namespace ObleDex.Forms
             {
                 this.mnuViewAltLanguage.Enabled = true;
 
-                // Use the project path as base so relative paths work
                 Project.AltLanguageEnabled = true;
-
-                Uri projectPath = new Uri(Project.Path);
-                Uri altLanguageFullPath = new Uri(projectPath, Project.AltLanguagePath);
-
-                if (!altLanguageFullPath.IsUnc)
-                {
-                    string fullPath = altLanguageFullPath.LocalPath;
-                }
-                else
-                {
-                    string fullPath = Path.GetFullPath(altLanguageFullPath.LocalPath);
-                }
 
                 // The import reads Project.AltLanguageFullPath, the path resolved when the project
                 // loaded.

@@ -20,9 +20,9 @@ namespace ObleDex.Forms
 
             _project = project;
 
-            txtVariableDisplayNo.Text = _project.VariableDisplayNumber.ToString();
+            txtVariableDisplayNo.Text = _project.VariableDisplayNumber;
 
-            tbFontFile.Text = _project.FontFile.ToString();
+            tbFontFile.Text = _project.FontFile;
 
 		    cbEnableRangeClamping.Checked = _project.EnableLimitProcessing;
 		    cbEnableBoolMultipleState.Checked = _project.EnableBoolMultipleState;
@@ -59,9 +59,9 @@ namespace ObleDex.Forms
             {
                 // A relative font path resolves against the project path; an absolute one replaces
                 // it.
-                Uri fontPath = new Uri(projectPath, _project.FontFile.ToString());
+                Uri fontPath = new Uri(projectPath, _project.FontFile);
 
-                openFileDialog.InitialDirectory = System.IO.Path.GetDirectoryName(fontPath.LocalPath); ;
+                openFileDialog.InitialDirectory = System.IO.Path.GetDirectoryName(fontPath.LocalPath);
                 openFileDialog.FileName = System.IO.Path.GetFileName(fontPath.LocalPath);
             }
             else
@@ -82,8 +82,6 @@ namespace ObleDex.Forms
                     // MakeRelativeUri escapes characters such as spaces as %20; unescaping turns
                     // them back into plain text.
                     path = Uri.UnescapeDataString(path);
-
-                    path.Replace("%20"," ");
 
                     tbFontFile.Text = path;
                     _project.FontFile = path;

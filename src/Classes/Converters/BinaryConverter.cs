@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -59,7 +58,6 @@ namespace ObleDex.Classes.Converters
             if (File.Exists(filename)) File.Delete(filename);
             dcpFile = Path.ChangeExtension(filename, ("dcp"));
 
-            tokenizer = new CPDev.STComp05.STTokenizer(6);
             parser = new CPDev.STComp05.STParser();
 
             parserArg = parser.GetDefaultParserArgumentsInstance();
@@ -230,14 +228,13 @@ namespace ObleDex.Classes.Converters
             if (_varCompileErrors.Count > 0)
             {
                 throw new Exception(
-                    String.Format(
-                        "DORRIRA encountered some problem, please use DORRIRA - Export to resolve these problems."));
+                    "DORRIRA encountered some problem, please use DORRIRA - Export to resolve these problems.");
 
             }
             else if (_varCompileWarnings.Count > 0)
             {
                 throw new WarningException(
-                    String.Format("DORRIRA encountered some problem, please use DORRIRA - Export to resolve these problems."));
+                    "DORRIRA encountered some problem, please use DORRIRA - Export to resolve these problems.");
             }
         }
 
@@ -636,7 +633,7 @@ namespace ObleDex.Classes.Converters
         {
             List<byte> data = new List<byte>();
 
-            data.AddRange(GetBytes((int) 4));
+            data.AddRange(GetBytes(4));
 
             int intValue;
             if (int.TryParse(value, out intValue))
@@ -752,9 +749,6 @@ namespace ObleDex.Classes.Converters
             Color lastColor = Color.FromName("Black");
             byte lastByte = 0xFF;
 
-            Stopwatch sw = new Stopwatch();
-            sw.Start();
-
             try
             {
                 Uri filePath = new Uri(new Uri(Program.__projectFilePath), value);
@@ -844,8 +838,6 @@ namespace ObleDex.Classes.Converters
                 data.AddRange(GetBytes((ushort)0));
                 data.AddRange(GetBytes((ushort)0));
             }
-
-            sw.Stop();
 
             data.InsertRange(0, GetBytes((uint)data.Count));
             return data.ToArray();
@@ -1456,7 +1448,6 @@ namespace ObleDex.Classes.Converters
                 (byte) (value >> 24)
             };
         }
-        private static CPDev.STComp05.STTokenizer tokenizer;
         private static CPDev.STComp05.STParser parser;
         private static CPDev.STComp05.STParser.ParserArguments parserArg;
         private static string dcpFile;

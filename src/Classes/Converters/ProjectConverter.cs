@@ -106,8 +106,7 @@ namespace ObleDex.Classes.Converters
             attribute = projectNode.Attributes["EnableBoolMultipleState"];
             if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
             {
-                var value = attribute.Value;
-                if (int.TryParse(value, out var number))
+                if (int.TryParse(attribute.Value, out var number))
                 {
                     project.EnableBoolMultipleState = (number == 0) ? false : true;
                 }
@@ -125,8 +124,7 @@ namespace ObleDex.Classes.Converters
             if (attribute != null && !string.IsNullOrEmpty(attribute.Value))
             {
 
-                var value = attribute.Value;
-                if (int.TryParse(value, out var number))
+                if (int.TryParse(attribute.Value, out var number))
                 {
                     project.EnableIntProcessValue = (number == 0) ? false : true;
                 }
@@ -171,8 +169,7 @@ namespace ObleDex.Classes.Converters
                     project.AltLanguagePath = "../../TFT/AltLanguage.xls";
                 }
 
-                var value = altLanguageNode.Attributes["Enabled"].Value;
-                if (int.TryParse(value, out var number))
+                if (int.TryParse(altLanguageNode.Attributes["Enabled"].Value, out var number))
                 {
                     project.AltLanguageEnabled = (number == 0) ? false : true;
                 }
