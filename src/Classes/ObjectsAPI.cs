@@ -308,8 +308,7 @@ namespace ObleDex.Classes
                         }
                         else
                         {
-                            IntPtr ptr2;
-                            return CreateBitmapInstance(1, 1, out ptr2, null, libraryPath);
+                            return CreateBitmapInstance(1, 1, out ptr, null, libraryPath);
                         }
 
                     case "range":
